@@ -1,0 +1,11 @@
+using UnityEngine;
+
+public class CongratulationDialog : UIDialog
+{
+    public UIButton doneButton;
+
+    void Start()
+    {
+        doneButton.onClicked += ( button ) => { Close(); };
+    }
+}

@@ -1,0 +1,36 @@
+using UnityEngine;
+
+public class FPSCounter : MonoBehaviour
+{
+  public UIText textLabel;
+
+  private int framesCount;
+  private float fps, timer;
+
+  private void Start()
+  {
+    textLabel.text = string.Format("FPS : {0}", Mathf.RoundToInt(1.0f / Time.unscaledDeltaTime));
+  }
+
+  private void LateUpdate()
+  {
+    float deltaTime = Time.unscaledDeltaTime;
+
+    if (timer >= 1.0f)
+    {
+      // Mean of per-frame rates over about one second, e.g. frames at 60, 50 and 40 give 50.
+      textLabel.text = string.Format("FPS : {0}", Mathf.RoundToInt(fps / framesCount));
+
+      timer -= (1.0f + deltaTime);
+      // The current frame starts the next window, so the count restarts at 1.
+      fps = 1.0f / Time.unscaledDeltaTime;
+      framesCount = 1;
+    }
+    else
+    {
+      fps += 1.0f / deltaTime;
+      timer += deltaTime;
+      framesCount++;
+    }
+  }
+}
