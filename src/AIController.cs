@@ -281,7 +281,7 @@ public class AIController : AObject {
 			}
 		}
 
-		tacticModule.mode = (militaryModule.GetEffectivity() > 0.75f ? TacticalModule.Mode.Attack : TacticalModule.Mode.Conserve);
+		tacticModule.mode = (militaryModule.GetEffectivity() > 0.75f ? TacticalModule.Mode.Aggressive : TacticalModule.Mode.Passive);
 	}
 
 	private void UpdateMainPoint() {

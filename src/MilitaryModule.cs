@@ -124,7 +124,7 @@ public class MilitaryModule : AIModule
                             {
                                 if (factoriesCount < MAX_FACTORY_COUNT)
                                 {
-                                    int structureIndex = unitParams.type == Target.Type.Land ? FACTORY_INDEX : AIRPORT_INDEX;
+                                    int structureIndex = unitParams.type == Target.Type.Ground ? FACTORY_INDEX : AIRPORT_INDEX;
                                     // Each structure index appears at most once in the queue; the
                                     // same check guards every Add below.
                                     if (!structuresOrderList.Contains(structureIndex))

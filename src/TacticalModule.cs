@@ -495,9 +495,9 @@ public class TacticalModule : AIModule
         for (int i = 0; i < paths.Count; i++)
         {
             KeyPoint.KeyPath path = paths[i];
-            // Ground squads only consider paths of the Running type, while air squads may use any
+            // Ground squads only consider ground paths, while air squads may use any
             // path. The result can be null if no path qualifies.
-            if (squad.type == Target.Type.Air || path.type == KeyPoint.KeyPath.Type.Running)
+            if (squad.type == Target.Type.Air || path.type == Target.Type.Ground)
             {
                 int dangerCount = 0;
 

@@ -1,0 +1,11 @@
+using UnityEngine;
+
+/// <summary>
+/// Every scene that the game loads, built in code.
+/// </summary>
+public static class Scenes {
+	public static void RegisterAll() {
+		EngineLoop.RegisterScene("Boot", BootScene.Build);
+		EngineLoop.RegisterScene("Menu", () => { });
+	}
+}

@@ -1,0 +1,7 @@
+using UnityEngine;
+
+/// <summary>
+/// A background plane cut in three parts, so that its ends keep their size.
+/// </summary>
+public class PlaneTreeEditor : MeshEditor {
+}

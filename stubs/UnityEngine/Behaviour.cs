@@ -1,0 +1,21 @@
+// Stand-in for the Unity engine: Behaviour, a component that can be enabled and disabled.
+namespace UnityEngine
+{
+	public class Behaviour : Component
+	{
+		internal bool isEnabled = true;
+
+		public bool enabled {
+			get { return isEnabled; }
+			set {
+				if (isEnabled == value)
+					return;
+				isEnabled = value;
+				if (value)
+					EngineLoop.Wake(this);
+				else
+					EngineLoop.Disable(this);
+			}
+		}
+	}
+}

@@ -1,0 +1,12 @@
+// Stand-in for the Unity engine: Debug, log lines written through EngineLoop.log.
+namespace UnityEngine
+{
+	public class Debug
+	{
+		public static void Log(object message) { EngineLoop.log(message != null ? message.ToString() : "Null"); }
+
+		public static void LogWarning(object message) { EngineLoop.log("Warning: " + (message != null ? message.ToString() : "Null")); }
+
+		public static void LogError(object message) { EngineLoop.log("Error: " + (message != null ? message.ToString() : "Null")); }
+	}
+}
