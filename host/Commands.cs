@@ -30,6 +30,17 @@ public static class Commands {
 				return "";
 			case "show":
 				return Show();
+			case "tap":
+				if (words.Length == 2)
+					return UiTap.Tap(words[1]);
+				return MapTap.Tap(Number(words[1]), Number(words[2]));
+			case "doubletap":
+				return MapTap.DoubleTap(Number(words[1]), Number(words[2]));
+			case "drag":
+				return MapTap.Drag(Number(words[1]), Number(words[2]), Number(words[3]), Number(words[4]));
+			case "pinch":
+				Fingers.Pinch(Number(words[1]));
+				return "";
 			default:
 				return "unknown command: " + words[0];
 		}
@@ -38,6 +49,8 @@ public static class Commands {
 	public static string Show() {
 		StringBuilder text = new StringBuilder();
 		text.Append("scene: ").Append(EngineLoop.sceneName).Append('\n');
+		ShowScreens.Print(text);
+		ShowBattle.Print(text);
 		return text.ToString().TrimEnd('\n');
 	}
 

@@ -6,6 +6,7 @@ using UnityEngine;
 public static class Scenes {
 	public static void RegisterAll() {
 		EngineLoop.RegisterScene("Boot", BootScene.Build);
-		EngineLoop.RegisterScene("Menu", () => { });
+		EngineLoop.RegisterScene("Menu", MenuScene.Build);
+		MenuData.RegisterResources();
 	}
 }

@@ -4,12 +4,15 @@ using UnityEngine;
 
 /// <summary>
 /// Turns the fingers on the screen into gestures on the map: a touch picks the registered
-/// element that its ray passes within bound of the pivot (highest priority first), or the
-/// ground (the plane y = 0). A touch that stays within dragThreshold pixels is a tap (a double
-/// tap when the touch's tapCount is 2 or more); one that goes further drags a movable element or
-/// pans; two or more fingers are a multi-touch and pinch to zoom.
+/// element that its ray through gameCamera passes within bound of the pivot (highest priority
+/// first), or the ground (the plane y = 0). A touch that stays within dragThreshold pixels is a
+/// tap (a double tap when the touch's tapCount is 2 or more); one that goes further drags a
+/// movable element or pans; two or more fingers are a multi-touch and pinch to zoom.
+/// The map only gets the fingers that the UI leaves: as the UI's listener of lowest order, under
+/// its UIController and its screen, it is handed each touch that begins on no UI element while
+/// its screen is shown; the gestures are read in LateUpdate, after the UI has taken its touches.
 /// </summary>
-public class InteractiveElementController : MonoBehaviour {
+public class InteractiveElementController : MonoBehaviour, UIEventListener {
 	private enum State {
 		None,
 		Touch,
@@ -38,6 +41,11 @@ public class InteractiveElementController : MonoBehaviour {
 	// Filled before Awake too: elements register from their own Awake.
 	private List<InteractiveElement> elements = new List<InteractiveElement>();
 
+	// Touches begun this frame that the UI handed over, and the fingers that are the map's.
+	private int givenTouches;
+	private HashSet<int> fingers = new HashSet<int>();
+	private List<Touch> touches = new List<Touch>();
+
 	private State state;
 	private Vector2 startPosition;
 	private InteractiveElement element;
@@ -61,14 +69,45 @@ public class InteractiveElementController : MonoBehaviour {
 		elements.Remove(interactiveElement);
 	}
 
-	void Update() {
-		int count = Input.touchCount;
+	public int order {
+		get { return int.MinValue; }
+	}
+
+	public bool Contains(Ray ray) {
+		return true;
+	}
+
+	public bool SetEvent(UITouch touch) {
+		if (touch.phase == TouchPhase.Began) {
+			givenTouches++;
+		}
+		return true;
+	}
+
+	void LateUpdate() {
+		touches.Clear();
+		for (int i = 0; i < Input.touchCount; i++) {
+			Touch touch = Input.GetTouch(i);
+			if (touch.phase == TouchPhase.Began && givenTouches > 0) {
+				givenTouches--;
+				fingers.Add(touch.fingerId);
+			}
+			if (fingers.Contains(touch.fingerId)) {
+				touches.Add(touch);
+				if (touch.phase == TouchPhase.Ended || touch.phase == TouchPhase.Canceled) {
+					fingers.Remove(touch.fingerId);
+				}
+			}
+		}
+		givenTouches = 0;
+
+		int count = touches.Count;
 		if (count > 1) {
 			UpdateMultiTouch(count);
 		} else if (count == 1) {
 			// After a multi-touch the fingers left must all be lifted before a new gesture.
 			if (state != State.MultiTouch) {
-				UpdateTouch(Input.GetTouch(0));
+				UpdateTouch(touches[0]);
 			}
 		} else if (state == State.MultiTouch) {
 			state = State.None;
@@ -169,7 +208,7 @@ public class InteractiveElementController : MonoBehaviour {
 			CancelElement();
 			state = State.MultiTouch;
 		}
-		float distance = (Input.GetTouch(0).position - Input.GetTouch(1).position).magnitude;
+		float distance = (touches[0].position - touches[1].position).magnitude;
 		if (count != touchCount) {
 			pinchDistance = distance;
 			if (onMultiTouch != null) {

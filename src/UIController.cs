@@ -58,7 +58,15 @@ public class UIController : MonoBehaviour {
 		return GetComponentsInChildren<UIEventListener>()
 			.Where(listener => !UnderHiddenScreen(((Component)listener).transform))
 			.OrderByDescending(listener => listener.order)
+			.ThenBy(listener => IsDisabled(listener))
 			.ToList();
+	}
+
+	// Among listeners of one order a disabled button comes last: a free button that the orders bar
+	// left where an active one now stands must not take that button's touches.
+	private static bool IsDisabled(UIEventListener listener) {
+		UIButton button = listener as UIButton;
+		return button != null && button.disable;
 	}
 
 	private static bool UnderHiddenScreen(Transform element) {

@@ -51,6 +51,9 @@ public class GameCenterMultiplayer : MonoBehaviour
 	TcpListener listener;
 	TcpClient opened;
 
+	// A program has one session: the one signed in last.
+	static GameCenterMultiplayer session;
+
 	void Awake()
 	{
 		DontDestroyOnLoad(gameObject);
@@ -64,6 +67,12 @@ public class GameCenterMultiplayer : MonoBehaviour
 	}
 
 	void OnDestroy()
+	{
+		Close();
+	}
+
+	// Ends the session: the link thread stops and the other program sees the link lost.
+	void Close()
 	{
 		closed = true;
 		if (listener != null)
@@ -79,6 +88,10 @@ public class GameCenterMultiplayer : MonoBehaviour
 		if (success && playerId == null)
 		{
 			playerId = id;
+			// A session left by an engine reset (tests start the program again in the same process) ends here.
+			if (!ReferenceEquals(session, null))
+				session.Close();
+			session = this;
 			int port;
 			if (int.TryParse(Environment.GetEnvironmentVariable("GAMECENTER_PORT"), out port))
 				new Thread(() => Link(port)) { IsBackground = true }.Start();
