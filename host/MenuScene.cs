@@ -14,11 +14,7 @@ public static class MenuScene {
 		// First, so that its Start (which sets the camera it zooms) runs before MainMenuScreen's.
 		SpaceScene spaceScene = BuildSpaceScene();
 
-		UIController ui = Make.Component<UIController>("UI");
-		ui.uiCamera = Make.Component<Camera>("uiCamera", ui.transform);
-		ui.uiCamera.orthographic = true;
-		ui.uiCamera.orthographicSize = Screen.height / 2f;
-		ui.uiCamera.transform.localPosition = new Vector3(0f, 0f, -100f);
+		UIController ui = BuildUi();
 		Transform root = ui.transform;
 
 		Faction[] factions = MenuData.Factions();
@@ -55,6 +51,18 @@ public static class MenuScene {
 		multiplayerScreen.mainMenuScreen = menu;
 	}
 
+	/// <summary>
+	/// The UI root with its camera.
+	/// </summary>
+	public static UIController BuildUi() {
+		UIController ui = Make.Component<UIController>("UI");
+		ui.uiCamera = Make.Component<Camera>("uiCamera", ui.transform);
+		ui.uiCamera.orthographic = true;
+		ui.uiCamera.orthographicSize = Screen.height / 2f;
+		ui.uiCamera.transform.localPosition = new Vector3(0f, 0f, -100f);
+		return ui;
+	}
+
 	private static SpaceScene BuildSpaceScene() {
 		SpaceScene space = Make.Component<SpaceScene>("SpaceScene");
 		Transform t = space.transform;
@@ -81,7 +89,7 @@ public static class MenuScene {
 		return screen;
 	}
 
-	private static WaitingScreen BuildWaitingScreen(Transform root) {
+	public static WaitingScreen BuildWaitingScreen(Transform root) {
 		WaitingScreen screen = Make.Component<WaitingScreen>("WaitingScreen", root);
 		Transform t = screen.transform;
 		screen.backgroundEditor = Element<MeshEditor>("backgroundEditor", t, 0f, 0f);
@@ -133,7 +141,7 @@ public static class MenuScene {
 		return screen;
 	}
 
-	private static CorporationsScreen BuildCorporationsScreen(Transform root) {
+	public static CorporationsScreen BuildCorporationsScreen(Transform root) {
 		CorporationsScreen screen = Make.Component<CorporationsScreen>("CorporationsScreen", root);
 		Transform t = screen.transform;
 		screen.corporationsButtons = new List<UIButton>();

@@ -7,6 +7,7 @@ public static class Scenes {
 	public static void RegisterAll() {
 		EngineLoop.RegisterScene("Boot", BootScene.Build);
 		EngineLoop.RegisterScene("Menu", MenuScene.Build);
+		EngineLoop.RegisterScene("DemoTest", DemoTestScene.Build);
 		MenuData.RegisterResources();
 	}
 }
