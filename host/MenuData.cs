@@ -19,10 +19,21 @@ public static class MenuData {
 	public static readonly string[] mapNames = { "Map2", "Map4" };
 	public static readonly int[] mapPlayers = { 2, 4 };
 
-	// The campaign: one area per faction, each a capital and two tiles.
+	// The campaign: one area per faction, each a capital and two tiles. The resource sets (capital
+	// first) are shuffled over the areas when a campaign begins. A battle starts with 100 and the
+	// resources of the zones held (300 with the capital alone); a capital gives half a technology
+	// level, a tile three quarters, so the whole map gives the research tree's eight levels.
 	public const int AREA_TILES = 3;
-	public static readonly int[] tileResources = { 50, 25, 25 };
-	public static readonly float[] tileResearch = { 0.25f, 0.1f, 0.1f };
+	public static readonly int[][] setResources = { new[] { 200, 25, 25 }, new[] { 200, 50, 25 }, new[] { 200, 25, 50 }, new[] { 200, 50, 50 } };
+	public static readonly float[] tileResearch = { 0.5f, 0.75f, 0.75f };
+	// Maps by tier (indices into mapNames): the zones next to the capital are fought on the small map.
+	public static readonly int[][] tierMaps = { new[] { 0 }, new[] { 0, 1 }, new[] { 1 }, new[] { 1 } };
+	// The research tree, in the order of DominationGameData.technologyDescription.
+	public static readonly Scenario.Construction[] research = {
+		Scenario.Construction.TracksLab, Scenario.Construction.CannonLab, Scenario.Construction.Armory, Scenario.Construction.Turret,
+		Scenario.Construction.Airport, Scenario.Construction.RocketLab, Scenario.Construction.MechLab, Scenario.Construction.LaserLab
+	};
+	public const string TUTORIAL_MAP = "Tutorial";
 
 	public const string SOUND_MANAGER = "SoundManager";
 	public const int RANKS = 5;
@@ -69,19 +80,28 @@ public static class MenuData {
 		return maps;
 	}
 
-	/// <summary>
-	/// Every tier offers every map.
-	/// </summary>
 	public static DominationGameData.MapsSet[] MapsSets() {
-		DominationGameData.MapsSet[] sets = new DominationGameData.MapsSet[4];
+		DominationGameData.MapsSet[] sets = new DominationGameData.MapsSet[tierMaps.Length];
 		for (int i = 0; i < sets.Length; i++) {
 			sets[i] = new DominationGameData.MapsSet();
 			sets[i].name = "Tier" + i;
-			sets[i].mapsIndexs = new List<int>();
-			for (int m = 0; m < mapNames.Length; m++)
-				sets[i].mapsIndexs.Add(m);
+			sets[i].mapsIndexs = new List<int>(tierMaps[i]);
 		}
 		return sets;
+	}
+
+	/// <summary>
+	/// Plain structures named as the battle factions' own, which the campaign unlocks one a
+	/// technology level.
+	/// </summary>
+	public static List<Structure> ResearchTree() {
+		List<Structure> tree = new List<Structure>();
+		foreach (Scenario.Construction construction in research) {
+			Structure structure = Make.Prefab<Structure>(BattleData.structureNames[(int)construction]);
+			structure.title = BattleData.structureTitles[(int)construction];
+			tree.Add(structure);
+		}
+		return tree;
 	}
 
 	public static List<MultiplayerMatch.Map> MatchMaps() {
@@ -96,12 +116,12 @@ public static class MenuData {
 	/// </summary>
 	public static List<DominationMap.MapResourcesSet> ResourcesSets() {
 		List<DominationMap.MapResourcesSet> sets = new List<DominationMap.MapResourcesSet>();
-		for (int i = 0; i < factionNames.Length; i++) {
+		for (int i = 0; i < setResources.Length; i++) {
 			DominationMap.MapResourcesSet set = new DominationMap.MapResourcesSet();
 			set.elements = new List<DominationMap.MapResources>();
 			for (int t = 0; t < AREA_TILES; t++) {
 				DominationMap.MapResources resources = new DominationMap.MapResources();
-				resources.resources = tileResources[t];
+				resources.resources = setResources[i][t];
 				resources.research = tileResearch[t];
 				set.elements.Add(resources);
 			}

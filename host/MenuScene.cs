@@ -168,10 +168,10 @@ public static class MenuScene {
 		Transform t = screen.transform;
 		screen.data = Make.Component<DominationGameData>("data", t);
 		screen.data.factions = factions;
-		// The research tree's structures belong to the battle data; the campaign's own issue fills it.
-		screen.data.researchTree = new List<Structure>();
+		screen.data.researchTree = MenuData.ResearchTree();
 		screen.data.maps = MenuData.DominationMaps();
 		screen.data.mapsSets = MenuData.MapsSets();
+		screen.data.tutorialMap = MenuData.TUTORIAL_MAP;
 		screen.mainMaterial = mainMaterial;
 		screen.closeButton = Button("closeButton", t, -380f, -330f, "Close");
 		screen.startButton = Button("startButton", t, 380f, -330f, "Start");
@@ -261,7 +261,9 @@ public static class MenuScene {
 		view.tileRenderer.sharedMaterial = neutral;
 		view.colorSchemes = schemes;
 		view.defaultMaterial = neutral;
+		// The marker of a zone that can be attacked.
 		view.pointView = View("pointView", view.transform, 0f, 0f);
+		view.pointView.texture = MenuData.Texture("marker");
 		view.pointRotateSpeed = new Vector3(0f, 0f, 90f);
 		element.view = view;
 		return element;

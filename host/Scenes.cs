@@ -7,6 +7,9 @@ public static class Scenes {
 	public static void RegisterAll() {
 		EngineLoop.RegisterScene("Boot", BootScene.Build);
 		EngineLoop.RegisterScene("Menu", MenuScene.Build);
+		EngineLoop.RegisterScene("Map2", BattleScenes.Map2);
+		EngineLoop.RegisterScene("Map4", BattleScenes.Map4);
+		EngineLoop.RegisterScene("Tutorial", TutorialScene.Build);
 		EngineLoop.RegisterScene("DemoTest", DemoTestScene.Build);
 		MenuData.RegisterResources();
 	}

@@ -47,6 +47,8 @@ public class Unit : Target {
 		movement.SetType(type);
 		movement.SetSpeed(platform.speed + weapon.speed);
 		movement.Init();
+		// A new unit stands where it is made: its destination is its place, not the origin.
+		movement.Stop(true);
 
 		base.Init(faction);
 

@@ -2,6 +2,7 @@
 using System;
 using System.Buffers.Binary;
 using System.Collections.Concurrent;
+using System.Diagnostics;
 using System.IO;
 using System.Net;
 using System.Net.Sockets;
@@ -48,11 +49,20 @@ public class GameCenterMultiplayer : MonoBehaviour
 	// Filled by the link thread (and by calls whose answer comes later), run on the main thread in Update.
 	readonly ConcurrentQueue<Action> pending = new ConcurrentQueue<Action>();
 	volatile bool closed;
+	bool linking;
 	TcpListener listener;
 	TcpClient opened;
 
 	// A program has one session: the one signed in last.
 	static GameCenterMultiplayer session;
+
+	// Once linking, the game's clock runs at most SPEED times as fast as the wall clock, so that two programs keep
+	// about the same time (the engine's loop makes its frames as fast as it can). A program that fell behind (waiting
+	// for its input, or stopped) goes on from its own time instead of catching up.
+	const double SPEED = 4;
+	const double MAX_LAG = 0.1; // wall-clock seconds
+	readonly Stopwatch wallClock = new Stopwatch();
+	double gameClockStart;
 
 	void Awake()
 	{
@@ -61,9 +71,25 @@ public class GameCenterMultiplayer : MonoBehaviour
 
 	void Update()
 	{
+		Pace();
 		Action action;
 		while (pending.TryDequeue(out action))
 			action();
+	}
+
+	void Pace()
+	{
+		if (!linking)
+			return;
+		double game = (Time.realtimeSinceStartup - gameClockStart) / SPEED;
+		double wall = wallClock.Elapsed.TotalSeconds;
+		if (!wallClock.IsRunning || wall > game + MAX_LAG)
+		{
+			gameClockStart = Time.realtimeSinceStartup;
+			wallClock.Restart();
+		}
+		else if (game > wall)
+			Thread.Sleep(TimeSpan.FromSeconds(game - wall));
 	}
 
 	void OnDestroy()
@@ -93,7 +119,8 @@ public class GameCenterMultiplayer : MonoBehaviour
 				session.Close();
 			session = this;
 			int port;
-			if (int.TryParse(Environment.GetEnvironmentVariable("GAMECENTER_PORT"), out port))
+			linking = int.TryParse(Environment.GetEnvironmentVariable("GAMECENTER_PORT"), out port);
+			if (linking)
 				new Thread(() => Link(port)) { IsBackground = true }.Start();
 		}
 		pending.Enqueue(() => { if (onAuthenticate != null) onAuthenticate(this, success); });
@@ -310,7 +337,7 @@ public class GameCenterMultiplayer : MonoBehaviour
 		{
 			try
 			{
-				return new TcpClient("127.0.0.1", port);
+				return new TcpClient("127.0.0.1", port) { NoDelay = true };
 			}
 			catch (SocketException)
 			{
@@ -319,7 +346,9 @@ public class GameCenterMultiplayer : MonoBehaviour
 		}
 		try
 		{
-			return listener.AcceptTcpClient();
+			TcpClient client = listener.AcceptTcpClient();
+			client.NoDelay = true;
+			return client;
 		}
 		catch (SocketException)
 		{
