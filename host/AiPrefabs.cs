@@ -63,7 +63,7 @@ public static class AiPrefabs {
 			phases = new List<Phase> {
 				MakePhase("Expand", 1f, 0.5f, 0.5f, 0.5f, TacticalModule.Mode.Passive, Phase.Condition.Structure, (int)lab),
 				MakePhase("Army", 0.5f, 0.5f, 1f, 0.75f, TacticalModule.Mode.Passive, Phase.Condition.UnitsCount, 4),
-				MakePhase("Attack", 0.5f, 0.5f, 1f, 1f, TacticalModule.Mode.Aggressive, Phase.Condition.AttackFailed, 1),
+				MakePhase("Attack", 0.5f, 0.5f, 1f, 1f, TacticalModule.Mode.Aggressive, Phase.Condition.AttackFailed, 2),
 			},
 		};
 	}

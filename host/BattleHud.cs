@@ -12,7 +12,6 @@ public static class BattleHud {
 	private const string SPECTATOR = "Spectator";
 	private const int SCREEN_DEPTH = 10;
 	private const int MENU_DEPTH = 20;
-	private const int DIALOG_DEPTH = 30;
 
 	// Half the screen's width and height: the HUD's corners.
 	private static float right;
@@ -38,9 +37,9 @@ public static class BattleHud {
 		hud.menuScreen = MakeMenuScreen(parent);
 		hud.statisticsScreen = MakeStatisticsScreen(parent);
 		hud.finalScreen = MakeFinalScreen(parent);
-		MakeLoadingScreen(parent);
-		MakeWaitingScreen(parent);
-		MakeInfoScreen(parent);
+		MenuScene.BuildLoadingScreen(parent);
+		MenuScene.BuildWaitingScreen(parent);
+		MenuScene.BuildInfoScreen(parent);
 		Make.Component<FadeScreen>("FadeScreen", parent);
 		return hud;
 	}
@@ -252,42 +251,6 @@ public static class BattleHud {
 	/// <summary>
 	/// The scene load waits for the appear animation to finish, so it must have one.
 	/// </summary>
-	private static void MakeLoadingScreen(Transform parent) {
-		LoadingScreen screen = Make.Component<LoadingScreen>("LoadingScreen", parent);
-		Transform t = screen.transform;
-		UIView background = Make.Component<UIView>("backgroundView", t);
-		Text("label", t, 0f, 0f, "Loading");
-		screen.indicatorAnimation = Indicator(t);
-		screen.appearAnimation = Fade("appearAnimation", t, t, 0f, 1f, background);
-	}
-
-	private static void MakeWaitingScreen(Transform parent) {
-		WaitingScreen screen = Make.Component<WaitingScreen>("WaitingScreen", parent);
-		Transform t = screen.transform;
-		UIView background = Make.Component<UIView>("backgroundView", t);
-		screen.backgroundEditor = background.gameObject.AddComponent<PlaneNineEditor>();
-		screen.backgroundEditor.size = new Vector2(500f, 100f);
-		screen.indicatorAnimation = Indicator(t);
-		screen.textRootElement = Make.Object("textRootElement", t).transform;
-		screen.textLabel = Text("textLabel", screen.textRootElement, 0f, 0f, "");
-		screen.textRenderer = screen.textLabel.gameObject.AddComponent<UITextRenderer>();
-
-		// The cancel button fades in with its layer when the wait can be cancelled.
-		UIAnimatedLayer layer = Make.Component<UIAnimatedLayer>("animatedLayer", t);
-		screen.cancelButton = Button<UIButtonView>("cancelButton", layer.transform, 0f, -100f, 200f, 60f, "Cancel", DIALOG_DEPTH);
-		layer.appearAnimation = Fade("appearAnimation", layer.transform, layer.transform, 0f, 1f, screen.cancelButton.view.label);
-		layer.disappearAnimation = Fade("disappearAnimation", layer.transform, layer.transform, 1f, 0f, screen.cancelButton.view.label);
-		screen.animatedLayer = layer;
-
-		screen.appearAnimation = Fade("appearAnimation", t, t, 0f, 1f, background);
-	}
-
-	private static void MakeInfoScreen(Transform parent) {
-		InfoScreen screen = Make.Component<InfoScreen>("InfoScreen", parent);
-		screen.textLabel = Text("textLabel", screen.transform, 0f, 50f, "");
-		screen.closeButton = Button<UIButtonView>("closeButton", screen.transform, 0f, -100f, 200f, 60f, "OK", DIALOG_DEPTH);
-	}
-
 	private static void Place(Component component, float x, float y) {
 		component.transform.localPosition = new Vector3(x, y, 0f);
 	}
@@ -338,20 +301,5 @@ public static class BattleHud {
 		message.backgroundView = Make.Component<UIView>("backgroundView", message.transform);
 		message.Hide();
 		return message;
-	}
-
-	private static UIIndicatorAnimation Indicator(Transform parent) {
-		UIIndicatorAnimation animation = Make.Component<UIIndicatorAnimation>("indicatorAnimation", parent);
-		animation.indicator = animation.gameObject.AddComponent<UIIndicator>();
-		return animation;
-	}
-
-	private static UIFadeAnimation Fade(string name, Transform parent, Transform root, float from, float to, UIElement element) {
-		UIFadeAnimation animation = Make.Component<UIFadeAnimation>(name, parent);
-		animation.rootTransform = root;
-		animation.fadeElements = new UIElement[] { element };
-		animation.fadeAnimationCurve = AnimationCurve.Linear(0f, from, 1f, to);
-		animation.aminationTime = 0.5f;
-		return animation;
 	}
 }

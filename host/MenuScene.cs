@@ -79,7 +79,7 @@ public static class MenuScene {
 		return space;
 	}
 
-	private static LoadingScreen BuildLoadingScreen(Transform root) {
+	public static LoadingScreen BuildLoadingScreen(Transform root) {
 		LoadingScreen screen = Make.Component<LoadingScreen>("LoadingScreen", root);
 		Transform t = screen.transform;
 		Text("textLabel", t, 0f, 0f, "Loading");
@@ -106,7 +106,7 @@ public static class MenuScene {
 		return screen;
 	}
 
-	private static InfoScreen BuildInfoScreen(Transform root) {
+	public static InfoScreen BuildInfoScreen(Transform root) {
 		InfoScreen screen = Make.Component<InfoScreen>("InfoScreen", root);
 		Transform t = screen.transform;
 		screen.textLabel = Text("textLabel", t, 0f, 50f, "");

@@ -11,6 +11,7 @@ public static class Scenes {
 		EngineLoop.RegisterScene("Map4", BattleScenes.Map4);
 		EngineLoop.RegisterScene("Tutorial", TutorialScene.Build);
 		EngineLoop.RegisterScene("DemoTest", DemoTestScene.Build);
+		EngineLoop.RegisterScene("Demo", DemoScene.Build);
 		MenuData.RegisterResources();
 	}
 }
