@@ -12,7 +12,9 @@ public static class ShowBattle {
 	public static void Print(StringBuilder text) {
 		Scenario scenario = Object.FindObjectOfType<Scenario>();
 		Map map = Object.FindObjectOfType<Map>();
-		if (scenario == null || map == null || scenario.factions == null)
+		// the Demo scene stages its factions without a Scenario
+		Faction[] factions = scenario != null ? (scenario.factions == null ? null : scenario.factions.ToArray()) : Object.FindObjectsOfType<Faction>();
+		if (map == null || factions == null)
 			return;
 
 		DynamicCamera camera = Object.FindObjectOfType<DynamicCamera>();
@@ -20,7 +22,7 @@ public static class ShowBattle {
 			text.Append("camera ").Append(Point(camera.position)).Append(" zoom ").Append(Number(camera.zoom)).Append('\n');
 
 		PlayerContoller player = Object.FindObjectOfType<PlayerContoller>();
-		foreach (Faction faction in scenario.factions) {
+		foreach (Faction faction in factions) {
 			// a faction the map had no start point for was never set up
 			if (faction.elements == null)
 				continue;

@@ -21,7 +21,8 @@ public class DemoSceneTests : HostFixture {
 		Assert.Equal(demo.limit + "/" + demo.maxLimit, hud.resourcesBar.supplyLabel.text);
 		Assert.Equal(demo.selectionUnitsCount.ToString(), hud.selectionButton.view.countLabel.text);
 
-		Assert.Equal(new[] { "Refinery", "Factory", "Unit", "Unit" }, player.elements.Select(e => e.name));
+		// the built refinery sends out its harvester after 1 s
+		Assert.Equal(new[] { "Refinery", "Factory", "Unit", "Unit", "Harvester" }, player.elements.Select(e => e.name));
 		Assert.Equal(Structure.State.Construction, ((Structure)player.elements[1]).state);
 		Assert.Equal(player, demo.playerSettings.elements.OfType<DemoControlPoint>().Single().controlPoint.faction);
 		Assert.Single(player.orderController.orders);
