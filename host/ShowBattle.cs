@@ -45,6 +45,10 @@ public static class ShowBattle {
 				text.Append("  ").Append(Element(faction, element)).Append('\n');
 		}
 
+		TutorialPointer pointer = Object.FindObjectOfType<TutorialPointer>();
+		if (pointer != null && pointer.show)
+			text.Append("pointer ").Append(Point(pointer.position)).Append('\n');
+
 		for (int i = 0; i < map.controlPoints.Length; i++) {
 			ControlPoint point = map.controlPoints[i];
 			ControlPointController controller = point.controller;

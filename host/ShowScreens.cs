@@ -52,7 +52,8 @@ public static class ShowScreens {
 				continue;
 			}
 			UIText uiText = t.GetComponent<UIText>();
-			if (uiText != null && uiText.text.Length > 0)
+			// a text faded out is not seen
+			if (uiText != null && uiText.text.Length > 0 && uiText.alpha > 0f)
 				text.Append("  text ").Append(elementPath).Append(" \"").Append(uiText.text).Append("\"\n");
 			UIView view = t.GetComponent<UIView>();
 			if (view != null && view.texture != null && view.texture.name.Length > 0)
