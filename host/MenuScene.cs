@@ -99,9 +99,12 @@ public static class MenuScene {
 		screen.textRenderer = screen.textLabel.gameObject.AddComponent<UITextRenderer>();
 		screen.indicatorAnimation = Indicator(t, 0f, 50f);
 		screen.animatedLayer = Element<UIAnimatedLayer>("animatedLayer", t, 0f, 0f);
-		screen.animatedLayer.appearAnimation = Fade(screen.animatedLayer.transform);
-		screen.animatedLayer.disappearAnimation = Fade(screen.animatedLayer.transform, "disappearAnimation");
 		screen.cancelButton = Button("cancelButton", screen.animatedLayer.transform, 0f, -100f, "Cancel");
+		// The cancel button is seen only once the wait can be cancelled.
+		UIText cancelLabel = screen.cancelButton.GetComponentInChildren<UIText>();
+		cancelLabel.alpha = 0f;
+		screen.animatedLayer.appearAnimation = Fade(screen.animatedLayer.transform, "appearAnimation", cancelLabel, 0f, 1f);
+		screen.animatedLayer.disappearAnimation = Fade(screen.animatedLayer.transform, "disappearAnimation", cancelLabel, 1f, 0f);
 		screen.appearAnimation = Fade(t);
 		return screen;
 	}
@@ -327,8 +330,8 @@ public static class MenuScene {
 		screen.ratingBar.indicators = new UIIndicator[5];
 		for (int i = 0; i < screen.ratingBar.indicators.Length; i++)
 			screen.ratingBar.indicators[i] = Element<UIIndicator>("indicators[" + i + "]", screen.ratingBar.transform, (i - 2) * 40f, 0f);
-		// Rating points 0..40 give ranks 0..1.
-		screen.ratingCurve = AnimationCurve.Linear(0f, 0f, 40f, 1f);
+		// The player's rating (points / 40) gives ranks 0..1.
+		screen.ratingCurve = AnimationCurve.Linear(0f, 0f, 1f, 1f);
 		screen.findMatchButton = Button("findMatchButton", t, -260f, -100f, "Find match", 220f);
 		screen.invitePlayerButton = Button("invitePlayerButton", t, 0f, -100f, "Invite player", 220f);
 		screen.invitesButton = Button("invitesButton", t, 260f, -100f, "Invites", 220f);
@@ -384,11 +387,11 @@ public static class MenuScene {
 		return tabs;
 	}
 
-	private static UIFadeAnimation Fade(Transform parent, string name = "appearAnimation") {
+	private static UIFadeAnimation Fade(Transform parent, string name = "appearAnimation", UIElement element = null, float from = 0f, float to = 1f) {
 		UIFadeAnimation fade = Make.Component<UIFadeAnimation>(name, parent);
 		fade.rootTransform = parent;
-		fade.fadeElements = new UIElement[0];
-		fade.fadeAnimationCurve = AnimationCurve.Linear(0f, 0f, 1f, 1f);
+		fade.fadeElements = element == null ? new UIElement[0] : new UIElement[] { element };
+		fade.fadeAnimationCurve = AnimationCurve.Linear(0f, from, 1f, to);
 		fade.aminationTime = 0.3f;
 		return fade;
 	}

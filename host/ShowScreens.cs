@@ -42,7 +42,7 @@ public static class ShowScreens {
 			if (button != null || tab != null) {
 				text.Append(button != null ? "  button " : "  tab ").Append(elementPath);
 				foreach (UIText label in t.GetComponentsInChildren<UIText>())
-					if (label.text.Length > 0)
+					if (label.text.Length > 0 && label.alpha > 0f)
 						text.Append(" \"").Append(label.text).Append('"');
 				if (button != null ? button.disable : tab.disable)
 					text.Append(" disabled");
