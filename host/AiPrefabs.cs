@@ -5,7 +5,10 @@ using B = TechnologyModule.Buildings;
 
 /// <summary>
 /// The computer opponents: one AIController prefab per difficulty tab of the custom game screen
-/// (index = CustomScenario.difficulty: Easy, Normal, Hard).
+/// (index = CustomScenario.difficulty: Easy, Normal, Hard). Easy acts a few times a second, is
+/// cautious (its squads fall back sooner) and pays a tax on its income; Hard acts up to twenty
+/// times a second, bold and untaxed. Each module that can't pay for what it wants sets aside up to
+/// reserveIncome x its intensity a turn.
 /// </summary>
 public static class AiPrefabs {
 	public static AIController[] Make() {
@@ -52,16 +55,17 @@ public static class AiPrefabs {
 	}
 
 	/// <summary>
-	/// The opening expands and researches its lab (only the technology module builds labs, so the
-	/// phase waits for it), builds an armory, gathers an army and attacks until the attack fails.
+	/// The opening expands, builds an armory and researches its technology (a lab, or the airport;
+	/// only the technology module builds it before it is owned, so the first phase can wait for it),
+	/// gathers an army and attacks until the attack fails; then the controller steers its modules.
 	/// </summary>
-	private static AIData.Opening Opening(string name, B lab) {
+	private static AIData.Opening Opening(string name, B research) {
 		return new AIData.Opening {
 			name = name,
 			interuptCondition = AIData.Opening.InteruptCondition.MilitaryLose,
-			structures = new List<B> { lab, B.Armory },
+			structures = new List<B> { B.Armory, research },
 			phases = new List<Phase> {
-				MakePhase("Expand", 1f, 0.5f, 0.5f, 0.5f, TacticalModule.Mode.Passive, Phase.Condition.Structure, (int)lab),
+				MakePhase("Expand", 1f, 1f, 0.5f, 0.5f, TacticalModule.Mode.Passive, Phase.Condition.Structure, (int)research),
 				MakePhase("Army", 0.5f, 0.5f, 1f, 0.75f, TacticalModule.Mode.Passive, Phase.Condition.UnitsCount, 4),
 				MakePhase("Attack", 0.5f, 0.5f, 1f, 1f, TacticalModule.Mode.Aggressive, Phase.Condition.AttackFailed, 2),
 			},

@@ -101,10 +101,11 @@ public class Target : InteractiveElement {
 
 	/// <summary>
 	/// Leaves the game: onDestroyed makes the faction and every listener drop it. The object itself
-	/// stays until Remove.
+	/// stays until Remove, but acts no more (no Update or FixedUpdate of its own in the meantime).
 	/// </summary>
 	public virtual void Destroy() {
 		destroyed = true;
+		enabled = false;
 		UnregisterElement();
 
 		if (onDestroyed != null) onDestroyed(this);
