@@ -31,12 +31,19 @@ public static class BattleScenes {
 	/// Two bases on the x axis and a neutral point between them.
 	/// </summary>
 	public static void Map2() {
-		Point[] points = {
+		Build(map2Size, Map2Points(), map2StartPoints, map2Links);
+	}
+
+	internal static readonly Vector2 map2Size = new Vector2(60f, 40f);
+	internal static readonly int[] map2StartPoints = { 0, 2 };
+	internal static readonly int[][] map2Links = { new[] { 0, 1 }, new[] { 1, 2 } };
+
+	internal static Point[] Map2Points() {
+		return new Point[] {
 			new Point(-22f, 0f, -1f, 0f),
 			new Point(0f, 0f, 0f, -1f),
 			new Point(22f, 0f, 1f, 0f)
 		};
-		Build(new Vector2(60f, 40f), points, new[] { 0, 2 }, new[] { new[] { 0, 1 }, new[] { 1, 2 } });
 	}
 
 	/// <summary>
@@ -60,14 +67,28 @@ public static class BattleScenes {
 
 	static void Build(Vector2 size, Point[] points, int[] startPoints, int[][] links) {
 		Material[] schemes = MenuData.ColorSchemes();
+		DynamicCamera dynamicCamera;
+		World(size, points, startPoints, links, schemes, out dynamicCamera);
 
+		ScenarioLoader loader = Make.Component<ScenarioLoader>("scenarioLoader");
+		loader.scenarios = BattleData.Scenarios(schemes);
+
+		Player(dynamicCamera, schemes);
+		Hud(dynamicCamera);
+	}
+
+	/// <summary>
+	/// The ground of a battle: the light, the camera border and rig, the fog, the effects, the
+	/// scene services and the map with its points.
+	/// </summary>
+	internal static Map World(Vector2 size, Point[] points, int[] startPoints, int[][] links, Material[] schemes, out DynamicCamera dynamicCamera) {
 		Transform lighting = Make.Object("lightingTransform").transform;
 		lighting.rotation = Quaternion.Euler(50f, -30f, 0f);
 
 		CameraBorder border = Make.Component<CameraBorder>("cameraBorder");
 		border.size = size;
 
-		DynamicCamera dynamicCamera = DynamicCameraRig(points[startPoints[0]].position);
+		dynamicCamera = DynamicCameraRig(points[startPoints[0]].position);
 		FogOfWar(size);
 		Effects();
 		Make.Component<SceneResources>("sceneResources");
@@ -77,10 +98,10 @@ public static class BattleScenes {
 
 		Map map = Map(size, points, startPoints, links, schemes);
 		map.lightingTransform = lighting;
+		return map;
+	}
 
-		ScenarioLoader loader = Make.Component<ScenarioLoader>("scenarioLoader");
-		loader.scenarios = BattleData.Scenarios(schemes);
-
+	internal static PlayerContoller Player(DynamicCamera dynamicCamera, Material[] schemes) {
 		PlayerContoller player = Make.Component<PlayerContoller>("playerController");
 		player.dynamicCamera = dynamicCamera;
 		player.rallyPointPrefab = BattleData.RallyPointPrefab(schemes);
@@ -88,16 +109,23 @@ public static class BattleScenes {
 		player.notificationSystem = Make.Component<NotificationSystem>("notificationSystem", player.transform);
 		player.unitSupportController = Make.Component<UnitSupportController>("unitSupportController", player.transform);
 		player.unitSelection = Make.Component<UnitSelection>("unitSelection", player.transform);
+		return player;
+	}
 
+	/// <summary>
+	/// The HUD, whose map touches go through the game camera.
+	/// </summary>
+	internal static HUD Hud(DynamicCamera dynamicCamera) {
 		HUD hud = BattleHud.Build();
 		hud.elementController.gameCamera = dynamicCamera.gameCamera;
+		return hud;
 	}
 
 	/// <summary>
 	/// The rig stands on the ground point looked at; its orthographic camera looks down at 60
 	/// degrees from 30 units away.
 	/// </summary>
-	internal static DynamicCamera DynamicCameraRig(Vector3 point) {
+	static DynamicCamera DynamicCameraRig(Vector3 point) {
 		DynamicCamera rig = Make.Component<DynamicCamera>("dynamicCamera");
 		rig.position = point;
 		rig.gluingCurve = AnimationCurve.Linear(0f, 0f, 1f, 1f);
@@ -114,7 +142,7 @@ public static class BattleScenes {
 	/// <summary>
 	/// The fog map covers the ground; the fog mesh (a grid with vertex colours) follows the camera.
 	/// </summary>
-	internal static void FogOfWar(Vector2 size) {
+	static void FogOfWar(Vector2 size) {
 		Transform root = Make.Object("fogMapRootPoint").transform;
 		FogOfWar fog = Make.Component<FogOfWar>("fogOfWar", root);
 		fog.fogMapRootPoint = root;
@@ -149,7 +177,7 @@ public static class BattleScenes {
 		return mesh;
 	}
 
-	internal static void Effects() {
+	static void Effects() {
 		EffectsLibrary library = Make.Component<EffectsLibrary>("effectsLibrary");
 		string[] names = System.Enum.GetNames(typeof(EffectsLibrary.EffectType));
 		library.particleSystems = new ParticleSystem[names.Length];
@@ -157,7 +185,7 @@ public static class BattleScenes {
 			library.particleSystems[i] = Make.Component<ParticleSystem>(names[i], library.transform);
 	}
 
-	internal static Map Map(Vector2 size, Point[] points, int[] startPoints, int[][] links, Material[] schemes) {
+	static Map Map(Vector2 size, Point[] points, int[] startPoints, int[][] links, Material[] schemes) {
 		Map map = Make.Component<Map>("map");
 		map.controlPoints = new ControlPoint[points.Length];
 		map.keyPoints = new KeyPoint[points.Length];

@@ -15,37 +15,14 @@ public static class DemoScene {
 	public const int ENEMY_POINT = 2;
 
 	public static void Build() {
-		Vector2 size = new Vector2(60f, 40f);
-		BattleScenes.Point[] points = {
-			new BattleScenes.Point(-22f, 0f, -1f, 0f),
-			new BattleScenes.Point(0f, 0f, 0f, -1f),
-			new BattleScenes.Point(22f, 0f, 1f, 0f)
-		};
-		int[][] links = { new[] { 0, 1 }, new[] { 1, 2 } };
 		Material[] schemes = MenuData.ColorSchemes();
-
-		Transform lighting = Make.Object("lightingTransform").transform;
-		lighting.rotation = Quaternion.Euler(50f, -30f, 0f);
-
-		CameraBorder border = Make.Component<CameraBorder>("cameraBorder");
-		border.size = size;
-
-		DynamicCamera dynamicCamera = BattleScenes.DynamicCameraRig(points[PLAYER_POINT].position);
-		BattleScenes.FogOfWar(size);
-		BattleScenes.Effects();
-		Make.Component<SceneResources>("sceneResources");
-		Make.Component<HitController>("hitController");
-		Make.Component<MovementManager>("movementManager");
-		Make.Component<UnitRenderer>("unitRenderer");
-
-		Map map = BattleScenes.Map(size, points, new[] { PLAYER_POINT, ENEMY_POINT }, links, schemes);
-		map.lightingTransform = lighting;
+		DynamicCamera dynamicCamera;
+		Map map = BattleScenes.World(BattleScenes.map2Size, BattleScenes.Map2Points(), new[] { PLAYER_POINT, ENEMY_POINT }, BattleScenes.map2Links, schemes, out dynamicCamera);
 
 		PlayerContoller player = Make.Component<PlayerContoller>("playerController");
 		player.dynamicCamera = dynamicCamera;
 
-		HUD hud = BattleHud.Build();
-		hud.elementController.gameCamera = dynamicCamera.gameCamera;
+		HUD hud = BattleScenes.Hud(dynamicCamera);
 
 		Faction[] factions = BattleData.Factions(schemes);
 		ControlPoint[] controlPoints = map.controlPoints;

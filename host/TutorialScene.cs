@@ -19,42 +19,11 @@ public static class TutorialScene {
 	static readonly int[] unavailableStructures = { 3, 4, 5, 6, 7, 8, 9, 10 };
 
 	public static void Build() {
-		Vector2 size = new Vector2(60f, 40f);
-		BattleScenes.Point[] points = {
-			new BattleScenes.Point(-22f, 0f, -1f, 0f),
-			new BattleScenes.Point(0f, 0f, 0f, -1f),
-			new BattleScenes.Point(22f, 0f, 1f, 0f)
-		};
-		int[][] links = { new[] { 0, 1 }, new[] { 1, 2 } };
 		Material[] schemes = MenuData.ColorSchemes();
-
-		Transform lighting = Make.Object("lightingTransform").transform;
-		lighting.rotation = Quaternion.Euler(50f, -30f, 0f);
-
-		CameraBorder border = Make.Component<CameraBorder>("cameraBorder");
-		border.size = size;
-
-		DynamicCamera dynamicCamera = BattleScenes.DynamicCameraRig(points[PLAYER_POINT].position);
-		BattleScenes.FogOfWar(size);
-		BattleScenes.Effects();
-		Make.Component<SceneResources>("sceneResources");
-		Make.Component<HitController>("hitController");
-		Make.Component<MovementManager>("movementManager");
-		Make.Component<UnitRenderer>("unitRenderer");
-
-		Map map = BattleScenes.Map(size, points, new[] { PLAYER_POINT, ENEMY_POINT }, links, schemes);
-		map.lightingTransform = lighting;
-
-		PlayerContoller player = Make.Component<PlayerContoller>("playerController");
-		player.dynamicCamera = dynamicCamera;
-		player.rallyPointPrefab = BattleData.RallyPointPrefab(schemes);
-		player.playerCursorPrefab = BattleData.PlayerCursorPrefab();
-		player.notificationSystem = Make.Component<NotificationSystem>("notificationSystem", player.transform);
-		player.unitSupportController = Make.Component<UnitSupportController>("unitSupportController", player.transform);
-		player.unitSelection = Make.Component<UnitSelection>("unitSelection", player.transform);
-
-		HUD hud = BattleHud.Build();
-		hud.elementController.gameCamera = dynamicCamera.gameCamera;
+		DynamicCamera dynamicCamera;
+		Map map = BattleScenes.World(BattleScenes.map2Size, BattleScenes.Map2Points(), new[] { PLAYER_POINT, ENEMY_POINT }, BattleScenes.map2Links, schemes, out dynamicCamera);
+		BattleScenes.Player(dynamicCamera, schemes);
+		HUD hud = BattleScenes.Hud(dynamicCamera);
 		Messenger(hud.transform);
 
 		// Last, so that its Start runs after every other Start of the scene, as a scenario that
