@@ -378,13 +378,12 @@ public class AiTests : HostFixture {
 		Assert.All(army, u => Assert.True(u.alive));
 	}
 
-	// From the custom game screen, each difficulty tab plays its own prefab, and an idle player
-	// loses: the computer takes the base, the final screen says so and the statistics follow.
-	[Theory]
-	[InlineData(0)]
-	[InlineData(1)]
-	[InlineData(2)]
-	public void EachDifficultyPlaysItsPrefabAndBeatsAnIdlePlayer(int difficulty) {
+	// From the custom game screen, the difficulty tab plays its own prefab (Easy here; the modes
+	// play Normal and Hard), and an idle player loses: the computer takes the base, the final
+	// screen says so and the statistics follow.
+	[Fact]
+	public void TheDifficultyPlaysItsPrefabAndBeatsAnIdlePlayer() {
+		int difficulty = 0;
 		StartFromMenu(0, difficulty);
 		Scenario scenario = Scenario.Find();
 		Faction enemy = scenario.factions[1];

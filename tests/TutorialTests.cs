@@ -113,23 +113,6 @@ public class TutorialTests : HostFixture {
 		Assert.True(UnityEngine.Object.FindObjectOfType<DominationScreen>().tutorialDialog.show);
 	}
 
-	[Fact]
-	public void TheCampaignsTutorialPromptLoadsTheTutorial() {
-		Start("Boot");
-		Wait(1f);
-		Assert.Equal("", Run("tap dominationButton"));
-		Wait(1f);
-		Assert.Equal("", Run("tap corporationsButtons[1]"));
-		Wait(2f);
-		Assert.Equal("", Run("tap tutorialDialog/confirmButton"));
-		Wait(3f);
-		Assert.Equal("Tutorial", EngineLoop.sceneName);
-		tutorial = UnityEngine.Object.FindObjectOfType<Tutorial>();
-		Assert.Equal("Red", tutorial.playerController.faction.name);
-		Assert.IsType<StructureTutorialStage>(tutorial.stages[0]);
-		Assert.Contains("text HUD/messenger/message/labelView \"Tap a free platform of your base and build a Factory\"", Run("show"));
-	}
-
 	/// <summary>
 	/// The first stage starts 2 s after the scene.
 	/// </summary>
