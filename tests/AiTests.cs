@@ -23,6 +23,15 @@ public class AiTests : HostFixture {
 		Start(map);
 	}
 
+	// the player against a Normal computer on Map2, a moment after the start
+	private AIController StartAgainstComputer(out Faction player, out Faction enemy) {
+		StartBattle(CustomScenario.Mode.PvE, 1);
+		Wait(0.2f);
+		player = Scenario.Find().factions[0];
+		enemy = Scenario.Find().factions[1];
+		return Computer(enemy);
+	}
+
 	// the same choices through the custom game screen and its start button
 	private void StartFromMenu(int mode, int difficulty) {
 		Start("Boot");
@@ -163,11 +172,8 @@ public class AiTests : HostFixture {
 	// Wheels+Gun: 60 health, a universal gun of 10 dps, so 600 of ground and of air power.
 	[Fact]
 	public void BattleChanceWeighsDamageTimesHealthOfBothSides() {
-		StartBattle(CustomScenario.Mode.PvE, 1);
-		Wait(0.2f);
-		Faction player = Scenario.Find().factions[0];
-		Faction enemy = Scenario.Find().factions[1];
-		AIController computer = Computer(enemy);
+		Faction player, enemy;
+		AIController computer = StartAgainstComputer(out player, out enemy);
 		AIData data = computer.data;
 
 		Unit[] ours = MakeUnits(enemy, 4, 0, 0, 10f, 15f);
@@ -201,11 +207,8 @@ public class AiTests : HostFixture {
 	// game data platform 2 (Wings) flies and weapon 2 (Rockets) hits only what flies.
 	[Fact]
 	public void OptimalUnitCountersWhatTheComputerHasSeen() {
-		StartBattle(CustomScenario.Mode.PvE, 1);
-		Wait(0.2f);
-		Faction player = Scenario.Find().factions[0];
-		Faction enemy = Scenario.Find().factions[1];
-		AIController computer = Computer(enemy);
+		Faction player, enemy;
+		AIController computer = StartAgainstComputer(out player, out enemy);
 		AIData data = computer.data;
 
 		List<Target> fliers = MakeUnits(player, 2, 2, 0, -10f, 15f).ToList<Target>();
@@ -309,12 +312,9 @@ public class AiTests : HostFixture {
 	// The player's base holds out behind three turrets, so the computer plays a longer game.
 	[Fact]
 	public void OpponentExpandsResearchesArmsUpgradesAttacksDefendsAndRetreats() {
-		StartBattle(CustomScenario.Mode.PvE, 1);
-		Wait(0.2f);
+		Faction player, enemy;
+		AIController computer = StartAgainstComputer(out player, out enemy);
 		Map map = Map.Find();
-		Faction player = Scenario.Find().factions[0];
-		Faction enemy = Scenario.Find().factions[1];
-		AIController computer = Computer(enemy);
 		Assert.Equal("NormalAI", computer.name);
 		ControlPoint playerBase = map.GetStartPoint(0), centre = map.controlPoints[1];
 		while (playerBase.GetFreePlatformsCount() > 0)
