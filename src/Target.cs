@@ -3,7 +3,8 @@ using UnityEngine;
 
 /// <summary>
 /// Base of everything that belongs to a faction and can be hit: units, structures, harvesters and
-/// their network mirrors. Health is kept as a rate of the full health (heathRate, 0..1).
+/// their network mirrors. Health is kept as the hit points lost, so that the hit that takes the
+/// last one leaves exactly none.
 /// </summary>
 public class Target : InteractiveElement {
 	public enum Type {
@@ -20,14 +21,14 @@ public class Target : InteractiveElement {
 	public float health = 100f;
 	public int attackPriority;
 
-	private float currentHealthRate = 1f;
+	private float lostHitPoints;
 	private bool destroyed;
 
 	public Faction faction { get; private set; }
 	public byte id { get; set; }
 
-	public float heathRate { get { return currentHealthRate; } }
-	public float hitPoints { get { return health * currentHealthRate; } }
+	public float heathRate { get { return 1f - lostHitPoints / health; } }
+	public float hitPoints { get { return health - lostHitPoints; } }
 	public bool alive { get { return !destroyed; } }
 
 	public virtual float attackRange { get { return 0f; } }
@@ -56,7 +57,7 @@ public class Target : InteractiveElement {
 	public virtual void Init(Faction faction) {
 		this.faction = faction;
 		destroyed = false;
-		currentHealthRate = 1f;
+		lostHitPoints = 0f;
 
 		RegisterElement();
 		faction.AddElement(this);
@@ -68,24 +69,28 @@ public class Target : InteractiveElement {
 	/// </summary>
 	public virtual void Hit(Damage damage) {
 		float armor = 1f - ARMOR_UPGRADE_RATE * faction.upgradesController.armorsUpgrade.level;
-		SetHealthRate(currentHealthRate - damage.value * armor / health);
+		SetLostHitPoints(lostHitPoints + damage.value * armor);
 
 		if (onHit != null) onHit(this, damage);
 
-		if (currentHealthRate <= 0f) Explose();
+		if (hitPoints <= 0f) Explose();
 	}
 
 	public void SetHealthRate(float healthRate) {
-		currentHealthRate = Mathf.Clamp01(healthRate);
+		SetLostHitPoints((1f - Mathf.Clamp01(healthRate)) * health);
+	}
 
-		if (onHealthUpdated != null) onHealthUpdated(this, currentHealthRate);
+	private void SetLostHitPoints(float value) {
+		lostHitPoints = Mathf.Clamp(value, 0f, health);
+
+		if (onHealthUpdated != null) onHealthUpdated(this, heathRate);
 	}
 
 	/// <summary>
 	/// Adds a share of the full health.
 	/// </summary>
 	public void RestoreHealth(float value) {
-		SetHealthRate(currentHealthRate + value);
+		SetHealthRate(heathRate + value);
 	}
 
 	/// <summary>

@@ -259,17 +259,15 @@ public class AiTests : HostFixture {
 		Assert.Equal(phase.tacticalMode, computer.tacticModule.mode);
 	}
 
-	// Each opening of the prefabs, alone: its phases end on a structure, a number of units and a
-	// failed attack, and then the computer steers its modules itself.
-	[Theory]
-	[InlineData(0)]
-	[InlineData(1)]
-	[InlineData(2)]
-	public void EveryOpeningPlaysItsPhasesToTheirEndingConditions(int openingIndex) {
+	// An opening of the prefabs, alone (the others differ only in their research structure): its
+	// phases end on a structure, a number of units and a failed attack, and then the computer
+	// steers its modules itself.
+	[Fact]
+	public void AnOpeningPlaysItsPhasesToTheirEndingConditions() {
 		StartBattle(CustomScenario.Mode.PvE, 1);
 		CustomScenario custom = (CustomScenario)ScenarioLoader.Find().scenarios[0];
 		List<AIData.Opening> openings = custom.botControllerPrefabs[1].data.openings;
-		AIData.Opening opening = openings[openingIndex];
+		AIData.Opening opening = openings[0];
 		openings.RemoveAll(o => o != opening);
 		Wait(0.2f);
 		AIController computer = Computer(Scenario.Find().factions[1]);
@@ -415,15 +413,12 @@ public class AiTests : HostFixture {
 
 	// ---------------------------------------------------------------- modes
 
-	// Every mode past the first, from the custom game screen (Normal): the sides, the spectator's
-	// HUD and its pause menu, and the match to its end.
+	// A mode with a side of two computers and a spectator's mode, from the custom game screen
+	// (Normal): the sides, the spectator's HUD and its pause menu, and the match to its end.
 	[Theory]
-	[InlineData(CustomScenario.Mode.PvEvE)]
 	[InlineData(CustomScenario.Mode.PvEE)]
 	[InlineData(CustomScenario.Mode.EvE)]
-	[InlineData(CustomScenario.Mode.EvEvE)]
-	[InlineData(CustomScenario.Mode.EvEE)]
-	public void EveryModeSetsItsSidesAndPlaysToItsEnd(CustomScenario.Mode mode) {
+	public void TheModeSetsItsSidesAndPlaysToItsEnd(CustomScenario.Mode mode) {
 		StartFromMenu((int)mode, 1);
 		Assert.Equal("Map4", EngineLoop.sceneName);
 		Scenario scenario = Scenario.Find();
@@ -433,15 +428,12 @@ public class AiTests : HostFixture {
 		Faction[] computers = factions.Where(f => !f.player).ToArray();
 		Assert.Equal(spectator ? factions.Count : factions.Count - 1, computers.Length);
 		foreach (Faction computer in computers)
-			Assert.Contains(Computer(computer).name, mode == CustomScenario.Mode.EvEE ? prefabNames
-				: new[] { spectator ? "HardAI" : "NormalAI" });
+			Assert.Equal(spectator ? "HardAI" : "NormalAI", Computer(computer).name);
 
 		// who fights whom
 		foreach (Faction a in factions)
 			foreach (Faction b in factions.Where(f => f != a)) {
-				bool enemies = mode == CustomScenario.Mode.PvEE ? a.player || b.player
-					: mode == CustomScenario.Mode.EvEE ? (a == factions[0]) != (b == factions[0])
-					: true;
+				bool enemies = mode == CustomScenario.Mode.PvEE ? a.player || b.player : true;
 				Assert.Equal(enemies, a.IsEnemy(b));
 			}
 

@@ -348,9 +348,10 @@ public class BattleTests : HostFixture {
 		float zoom = camera.zoom;
 		Run("pinch 2");
 		Assert.True(camera.zoom < zoom);
+		zoom = camera.zoom;
 		Run("pinch 0.5");
 		Wait(0.2f);
-		Assert.True(camera.zoom > 0f);
+		Assert.True(camera.zoom > zoom);
 
 		// the middle of the mini map is the middle of the map
 		Tap("HUD/miniMapController");
@@ -403,6 +404,19 @@ public class BattleTests : HostFixture {
 		for (int i = 0; i < 30 && target.heathRate == 1f; i++)
 			Wait(0.1f);
 		Assert.Equal(1f - 20f * 1.1f * 0.9f / 60f, target.heathRate, 3);
+	}
+
+	[Fact]
+	public void TheHitThatTakesTheLastHitPointsDestroysTheTarget() {
+		StartBattle();
+		StopTheComputer();
+		// platform 0 and weapon 1: 70 health, seven hits of 10
+		Unit target = enemy.constructor.ConstructUnit(new Vector3(10f, 0f, 8f), Quaternion.identity, 0, 1);
+		for (int i = 0; i < 6; i++)
+			target.Hit(new Damage(10f, null));
+		Assert.True(target.alive);
+		target.Hit(new Damage(10f, null));
+		Assert.False(target.alive);
 	}
 
 	[Fact]

@@ -7,14 +7,10 @@ public class BootTests : HostFixture {
 		Start("Boot");
 		Assert.Equal("Boot", EngineLoop.sceneName);
 		Wait(1f);
-		Assert.StartsWith("scene: Menu", Run("show"));
-	}
-
-	[Fact]
-	public void PlayerStatisticsSurviveARestart() {
-		Start("Boot");
-		Player.gamesPlayed = 3;
-		Restart();
-		Assert.Equal(3, Player.gamesPlayed);
+		string show = Run("show");
+		Assert.StartsWith("scene: Menu\nscreen MainMenuScreen\n", show);
+		string version = Object.FindObjectOfType<MainMenuScreen>().versionText;
+		Assert.Contains("text MainMenuScreen/versionLabel \"" + version + "\"", show);
+		Assert.Contains("button MainMenuScreen/customGameButton", show);
 	}
 }

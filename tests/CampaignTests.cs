@@ -4,7 +4,7 @@ using UnityEngine;
 using Xunit;
 
 /// <summary>
-/// The campaign (issue 6): the corporations screen, the campaign map in the menu scene, its
+/// The campaign: the corporations screen, the campaign map in the menu scene, its
 /// battles, the resume after a restart and the tutorial prompt, through the menu scene and taps.
 /// The map has four areas, one a faction: area a holds elements 3a (the capital), 3a+1 and 3a+2,
 /// named Zone(3a+1)..Zone(3a+3). Blue's capital Zone1 borders Zone2 and Zone3; Zone2 borders

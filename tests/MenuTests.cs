@@ -4,19 +4,9 @@ using UnityEngine;
 using Xunit;
 
 /// <summary>
-/// The main menu and the custom game setup (issue 3), through the menu scene and taps.
+/// The main menu and the custom game setup, through the menu scene and taps.
 /// </summary>
 public class MenuTests : HostFixture {
-	[Fact]
-	public void MenuOpensWithTheVersionText() {
-		Start("Boot");
-		Wait(1f);
-		string show = Run("show");
-		Assert.StartsWith("scene: Menu\nscreen MainMenuScreen\n", show);
-		Assert.Contains("text MainMenuScreen/versionLabel \"MechCom 2 v1.1\"", show);
-		Assert.Contains("button MainMenuScreen/customGameButton", show);
-	}
-
 	[Fact]
 	public void EscapeAsksBeforeQuitting() {
 		Start("Menu");

@@ -5,8 +5,7 @@ using UnityEngine;
 using Xunit;
 
 /// <summary>
-/// The tutorial (issue 7): the scene "Tutorial" played through with taps, quit from the pause menu,
-/// and loaded from the campaign's tutorial prompt.
+/// The tutorial: the scene "Tutorial" played through with taps, and quit from the pause menu.
 /// </summary>
 public class TutorialTests : HostFixture {
 	Tutorial tutorial;
