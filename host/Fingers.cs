@@ -24,7 +24,7 @@ public static class Fingers {
 			previous = point;
 		}
 		Frame(TouchPhase.Ended, 1, to, Vector2.zero);
-		Release(to);
+		Release();
 	}
 
 	/// <summary>
@@ -42,18 +42,17 @@ public static class Fingers {
 			previous = offset;
 		}
 		Pair(TouchPhase.Ended, centre, end, Vector2.zero);
-		Release(centre);
+		Release();
 	}
 
 	private static void Tap(Vector2 point, int tapCount) {
 		Frame(TouchPhase.Began, tapCount, point, Vector2.zero);
 		Frame(TouchPhase.Ended, tapCount, point, Vector2.zero);
-		Release(point);
+		Release();
 	}
 
 	private static void Frame(TouchPhase phase, int tapCount, Vector2 point, Vector2 delta) {
 		Input.SetTouches(MakeTouch(0, phase, tapCount, point, delta));
-		Input.SetMouse(point, phase != TouchPhase.Ended);
 		EngineLoop.Step();
 	}
 
@@ -62,9 +61,8 @@ public static class Fingers {
 		EngineLoop.Step();
 	}
 
-	private static void Release(Vector2 point) {
+	private static void Release() {
 		Input.SetTouches();
-		Input.SetMouse(point, false);
 		EngineLoop.Step();
 	}
 
@@ -75,7 +73,6 @@ public static class Fingers {
 		touch.tapCount = tapCount;
 		touch.position = point;
 		touch.deltaPosition = delta;
-		touch.deltaTime = EngineLoop.frameStep;
 		return touch;
 	}
 }

@@ -1,6 +1,5 @@
 // Stand-in for the Unity engine (stand-in only, not Unity API): the player loop that the host and the tests drive.
 using System;
-using System.Collections;
 using System.Collections.Generic;
 using System.Reflection;
 
@@ -20,7 +19,6 @@ namespace UnityEngine
 			public MonoBehaviour target;
 			public string method;
 			public double due;
-			public float repeat;
 		}
 
 		static readonly List<string> sceneNames = new List<string>();
@@ -30,9 +28,7 @@ namespace UnityEngine
 		static readonly List<GameObject> gameObjects = new List<GameObject>();
 		static readonly List<Component> components = new List<Component>();
 		static readonly List<Object> destroyQueue = new List<Object>();
-		static readonly List<KeyValuePair<Object, double>> timedDestroys = new List<KeyValuePair<Object, double>>();
 		static readonly List<Invocation> invokes = new List<Invocation>();
-		static readonly List<Coroutine> coroutines = new List<Coroutine>();
 		static List<Component> collecting; // while a scene is built or a copy made: components whose Awake and OnEnable wait
 
 		static readonly Dictionary<(string, int), Dictionary<Type, MethodInfo>> methods = new Dictionary<(string, int), Dictionary<Type, MethodInfo>>();
@@ -48,10 +44,6 @@ namespace UnityEngine
 				sceneNames.Add(name);
 			builders[name] = build;
 		}
-
-		public static bool HasScene(string name) { return builders.ContainsKey(name); }
-
-		internal static string SceneNameAt(int index) { return index >= 0 && index < sceneNames.Count ? sceneNames[index] : null; }
 
 		public static void LoadFirstScene(string name) {
 			pendingScene = null;
@@ -131,7 +123,6 @@ namespace UnityEngine
 		// the frame
 
 		public static void Step() {
-			Time.frames++;
 			Time.unscaledFrameDelta = frameStep;
 			Time.unscaledNow += frameStep;
 			Time.frameDelta = frameStep * Time.timeScale;
@@ -151,7 +142,6 @@ namespace UnityEngine
 			StartPass();
 			Phase(update);
 			RunInvokes();
-			RunCoroutines();
 			Phase(lateUpdate);
 			RunDestroys();
 			if (pendingScene != null) {
@@ -185,9 +175,7 @@ namespace UnityEngine
 			gameObjects.Clear();
 			components.Clear();
 			destroyQueue.Clear();
-			timedDestroys.Clear();
 			invokes.Clear();
-			coroutines.Clear();
 			collecting = null;
 			sceneNames.Clear();
 			builders.Clear();
@@ -279,21 +267,12 @@ namespace UnityEngine
 
 		// Destroy
 
-		internal static void QueueDestroy(Object obj, float delay) {
-			if (ReferenceEquals(obj, null))
-				return;
-			if (delay > 0f)
-				timedDestroys.Add(new KeyValuePair<Object, double>(obj, Time.scaledTime + delay));
-			else
+		internal static void QueueDestroy(Object obj) {
+			if (!ReferenceEquals(obj, null))
 				destroyQueue.Add(obj);
 		}
 
 		static void RunDestroys() {
-			for (int i = 0; i < timedDestroys.Count; i++)
-				if (timedDestroys[i].Value <= Time.scaledTime) {
-					destroyQueue.Add(timedDestroys[i].Key);
-					timedDestroys.RemoveAt(i--);
-				}
 			while (destroyQueue.Count > 0) {
 				Object[] batch = destroyQueue.ToArray();
 				destroyQueue.Clear();
@@ -334,16 +313,8 @@ namespace UnityEngine
 
 		// Invoke
 
-		internal static void AddInvoke(MonoBehaviour target, string method, float delay, float repeat) {
-			invokes.Add(new Invocation { target = target, method = method, due = Time.scaledTime + delay, repeat = repeat });
-		}
-
-		internal static void CancelInvoke(MonoBehaviour target, string method) {
-			invokes.RemoveAll(i => ReferenceEquals(i.target, target) && (method == null || i.method == method));
-		}
-
-		internal static bool IsInvoking(MonoBehaviour target, string method) {
-			return invokes.Exists(i => ReferenceEquals(i.target, target) && (method == null || i.method == method));
+		internal static void AddInvoke(MonoBehaviour target, string method, float delay) {
+			invokes.Add(new Invocation { target = target, method = method, due = Time.scaledTime + delay });
 		}
 
 		static void RunInvokes() {
@@ -356,72 +327,12 @@ namespace UnityEngine
 					invokes.Remove(i);
 					continue;
 				}
-				if (i.repeat > 0f)
-					i.due += i.repeat;
-				else
-					invokes.Remove(i);
+				invokes.Remove(i);
 				MethodInfo m = FindMethod(i.target.GetType(), i.method, 0);
 				if (m == null)
 					log("Trying to Invoke method: " + i.target.GetType().Name + "." + i.method + " couldn't be called.");
 				else
 					Call(m, i.target, noArgs);
-			}
-		}
-
-		// coroutines
-
-		internal static Coroutine StartCoroutine(MonoBehaviour owner, IEnumerator routine) {
-			var co = new Coroutine { owner = owner, routine = routine };
-			coroutines.Add(co);
-			Advance(co);
-			return co;
-		}
-
-		internal static void StopCoroutines(MonoBehaviour owner, Coroutine which) {
-			foreach (Coroutine co in coroutines.ToArray())
-				if (ReferenceEquals(co.owner, owner) && (which == null || co == which)) {
-					co.done = true;
-					coroutines.Remove(co);
-				}
-		}
-
-		static void Advance(Coroutine co) {
-			co.steppedFrame = Time.frames;
-			bool more;
-			try {
-				more = co.routine.MoveNext();
-			} catch (Exception e) {
-				Report(e);
-				more = false;
-			}
-			if (!more) {
-				co.done = true;
-				coroutines.Remove(co);
-				return;
-			}
-			object current = co.routine.Current;
-			co.resumeAt = 0;
-			co.waitingFor = null;
-			if (current is WaitForSeconds w)
-				co.resumeAt = Time.scaledTime + w.seconds;
-			else if (current is Coroutine other)
-				co.waitingFor = other;
-			else if (current is IEnumerator nested)
-				co.waitingFor = StartCoroutine(co.owner, nested);
-		}
-
-		static void RunCoroutines() {
-			foreach (Coroutine co in coroutines.ToArray()) {
-				if (co.done || co.steppedFrame == Time.frames)
-					continue;
-				if (co.owner.destroyed || !co.owner.gameObject.activeInHierarchy) {
-					co.done = true;
-					coroutines.Remove(co);
-					continue;
-				}
-				if ((co.waitingFor != null && !co.waitingFor.done) || Time.scaledTime < co.resumeAt)
-					continue;
-				Advance(co);
 			}
 		}
 

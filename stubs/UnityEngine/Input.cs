@@ -1,4 +1,4 @@
-// Stand-in for the Unity engine: Input, fed by the host (touches, mouse, keys); Down/Up states last one frame.
+// Stand-in for the Unity engine: Input, fed by the host (touches, keys); Down/Up states last one frame.
 using System.Collections.Generic;
 
 namespace UnityEngine
@@ -7,36 +7,15 @@ namespace UnityEngine
 	{
 		static readonly HashSet<KeyCode> held = new HashSet<KeyCode>(), down = new HashSet<KeyCode>(), up = new HashSet<KeyCode>();
 		static Touch[] current = new Touch[0];
-		static Vector3 mouse;
-		static bool mouseHeld, mouseDown, mouseUp;
-
-		public static bool multiTouchEnabled { get; set; } = true;
-
-		public static bool GetKey(KeyCode key) { return held.Contains(key); }
 		public static bool GetKeyDown(KeyCode key) { return down.Contains(key); }
 		public static bool GetKeyUp(KeyCode key) { return up.Contains(key); }
 
 		public static int touchCount { get { return current.Length; } }
-		public static Touch[] touches { get { return (Touch[])current.Clone(); } }
 		public static Touch GetTouch(int index) { return current[index]; }
 
-		public static Vector3 mousePosition { get { return mouse; } }
-		public static bool GetMouseButton(int button) { return button == 0 && mouseHeld; }
-		public static bool GetMouseButtonDown(int button) { return button == 0 && mouseDown; }
-		public static bool GetMouseButtonUp(int button) { return button == 0 && mouseUp; }
-
-		// stand-in only: what the fingers, the mouse and the keys do before the next frame
+		// stand-in only: what the fingers and the keys do before the next frame
 
 		public static void SetTouches(params Touch[] touches) { current = (Touch[])touches.Clone(); }
-
-		public static void SetMouse(Vector3 position, bool pressed) {
-			mouse = position;
-			if (pressed && !mouseHeld)
-				mouseDown = true;
-			if (!pressed && mouseHeld)
-				mouseUp = true;
-			mouseHeld = pressed;
-		}
 
 		public static void PressKey(KeyCode key) {
 			if (held.Add(key))
@@ -52,7 +31,6 @@ namespace UnityEngine
 		internal static void NextFrame() {
 			down.Clear();
 			up.Clear();
-			mouseDown = mouseUp = false;
 			var staying = new List<Touch>();
 			foreach (Touch t in current) {
 				if (t.phase == TouchPhase.Ended || t.phase == TouchPhase.Canceled)

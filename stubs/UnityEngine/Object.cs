@@ -17,8 +17,6 @@ namespace UnityEngine
 			set { if (this is Component c) c.gameObject.objectName = value; else objectName = value; }
 		}
 
-		public int GetInstanceID() { return id; }
-
 		public override bool Equals(object other) {
 			if (other == null || other is Object)
 				return this == (Object)other;
@@ -50,23 +48,19 @@ namespace UnityEngine
 		// Instantiate
 
 		public static Object Instantiate(Object original) {
-			return ObjectCopier.Copy(original, null, false, Vector3.zero, Quaternion.identity, false);
+			return ObjectCopier.Copy(original, null, false, Vector3.zero, Quaternion.identity);
 		}
 
 		public static Object Instantiate(Object original, Vector3 position, Quaternion rotation) {
-			return ObjectCopier.Copy(original, null, true, position, rotation, false);
+			return ObjectCopier.Copy(original, null, true, position, rotation);
 		}
 
 		public static Object Instantiate(Object original, Vector3 position, Quaternion rotation, Transform parent) {
-			return ObjectCopier.Copy(original, parent, true, position, rotation, false);
+			return ObjectCopier.Copy(original, parent, true, position, rotation);
 		}
 
 		public static Object Instantiate(Object original, Transform parent) {
-			return ObjectCopier.Copy(original, parent, false, Vector3.zero, Quaternion.identity, false);
-		}
-
-		public static Object Instantiate(Object original, Transform parent, bool instantiateInWorldSpace) {
-			return ObjectCopier.Copy(original, parent, false, Vector3.zero, Quaternion.identity, instantiateInWorldSpace);
+			return ObjectCopier.Copy(original, parent, false, Vector3.zero, Quaternion.identity);
 		}
 
 		public static T Instantiate<T>(T original) where T : Object {
@@ -85,15 +79,9 @@ namespace UnityEngine
 			return (T)Instantiate((Object)original, parent);
 		}
 
-		public static T Instantiate<T>(T original, Transform parent, bool worldPositionStays) where T : Object {
-			return (T)Instantiate((Object)original, parent, worldPositionStays);
-		}
-
 		// Destroy
 
-		public static void Destroy(Object obj) { EngineLoop.QueueDestroy(obj, 0f); }
-
-		public static void Destroy(Object obj, float t) { EngineLoop.QueueDestroy(obj, t); }
+		public static void Destroy(Object obj) { EngineLoop.QueueDestroy(obj); }
 
 		public static void DestroyImmediate(Object obj) { EngineLoop.DestroyNow(obj); }
 
@@ -113,10 +101,6 @@ namespace UnityEngine
 
 		public static T FindObjectOfType<T>() where T : Object {
 			return (T)FindObjectOfType(typeof(T));
-		}
-
-		public static Object[] FindObjectsOfType(Type type) {
-			return new List<Object>(EngineLoop.FindAll(type)).ToArray();
 		}
 
 		public static T[] FindObjectsOfType<T>() where T : Object {

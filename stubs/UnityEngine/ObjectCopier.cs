@@ -13,7 +13,7 @@ namespace UnityEngine
 		static readonly Assembly engine = typeof(Object).Assembly;
 		static readonly Dictionary<Type, FieldInfo[]> fieldsByType = new Dictionary<Type, FieldInfo[]>();
 
-		internal static Object Copy(Object original, Transform parent, bool placed, Vector3 position, Quaternion rotation, bool worldSpace) {
+		internal static Object Copy(Object original, Transform parent, bool placed, Vector3 position, Quaternion rotation) {
 			if (!(original is GameObject) && !(original is Component)) {
 				Object copy = original.MakeShallowCopy();
 				copy.objectName = original.objectName + "(Clone)";
@@ -31,10 +31,6 @@ namespace UnityEngine
 				Transform t = root.transform, s = source.transform;
 				if (parent != null) {
 					t.SetParent(parent, false);
-					if (worldSpace) {
-						t.position = s.position;
-						t.rotation = s.rotation;
-					}
 				} else if (s.parent != null) {
 					t.position = s.position;
 					t.rotation = s.rotation;

@@ -4,16 +4,9 @@ namespace UnityEngine
 	public static class Random
 	{
 		static System.Random generator = new System.Random();
-		static int lastSeed;
 
 		public static void InitState(int seed) {
-			lastSeed = seed;
 			generator = new System.Random(seed);
-		}
-
-		public static int seed {
-			get { return lastSeed; }
-			set { InitState(value); }
 		}
 
 		// [0, 1], both ends included

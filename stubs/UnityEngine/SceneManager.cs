@@ -6,8 +6,6 @@ namespace UnityEngine.SceneManagement
 		// the load takes effect at the end of the frame
 		public static void LoadScene(string sceneName) { EngineLoop.RequestScene(sceneName); }
 
-		public static void LoadScene(int sceneBuildIndex) { EngineLoop.RequestScene(EngineLoop.SceneNameAt(sceneBuildIndex)); }
-
-		public static Scene GetActiveScene() { return new Scene(EngineLoop.sceneName, EngineLoop.sceneIndex); }
+		public static Scene GetActiveScene() { return new Scene(EngineLoop.sceneName); }
 	}
 }

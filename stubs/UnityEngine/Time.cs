@@ -6,15 +6,12 @@ namespace UnityEngine
 		internal static double scaledTime, unscaledNow, fixedNow;
 		internal static float frameDelta, unscaledFrameDelta;
 		internal static bool inFixedUpdate;
-		internal static int frames;
 
 		public static float time { get { return (float)(inFixedUpdate ? fixedNow : scaledTime); } }
 
 		public static float deltaTime { get { return inFixedUpdate ? fixedDeltaTime : frameDelta; } }
 
 		public static float fixedDeltaTime = 0.02f;
-
-		public static float fixedTime { get { return (float)fixedNow; } }
 
 		public static float timeScale = 1f;
 
@@ -25,13 +22,10 @@ namespace UnityEngine
 		// the loop's own clock (frames of EngineLoop.frameStep), so that runs repeat exactly
 		public static float realtimeSinceStartup { get { return (float)unscaledNow; } }
 
-		public static int frameCount { get { return frames; } }
-
 		internal static void Reset() {
 			scaledTime = unscaledNow = fixedNow = 0;
 			frameDelta = unscaledFrameDelta = 0f;
 			inFixedUpdate = false;
-			frames = 0;
 			timeScale = 1f;
 			fixedDeltaTime = 0.02f;
 		}

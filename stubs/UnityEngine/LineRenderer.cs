@@ -1,7 +1,0 @@
-// Stand-in for the Unity engine: LineRenderer.
-namespace UnityEngine
-{
-	public class LineRenderer : Renderer
-	{
-	}
-}

@@ -1,7 +1,0 @@
-// Stand-in for the Unity engine: SkinnedMeshRenderer.
-namespace UnityEngine
-{
-	public class SkinnedMeshRenderer : Renderer
-	{
-	}
-}
