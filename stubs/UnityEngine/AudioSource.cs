@@ -9,14 +9,12 @@ namespace UnityEngine
 		public AudioClip clip { get; set; }
 		public float volume { get; set; } = 1f;
 		public float pitch { get; set; } = 1f;
-		public bool loop { get; set; }
-		public bool mute { get; set; }
 
 		public bool isPlaying {
 			get {
 				if (!playing || clip == null)
 					return false;
-				return loop || Time.unscaledTime - startedAt < clip.length / Mathf.Max(Mathf.Abs(pitch), 0.01f);
+				return Time.unscaledTime - startedAt < clip.length / Mathf.Max(Mathf.Abs(pitch), 0.01f);
 			}
 		}
 
@@ -26,7 +24,5 @@ namespace UnityEngine
 		}
 
 		public void Stop() { playing = false; }
-
-		public void PlayOneShot(AudioClip clip) { }
 	}
 }

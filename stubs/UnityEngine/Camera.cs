@@ -9,7 +9,6 @@ namespace UnityEngine
 		public bool orthographic { get; set; }
 		public float orthographicSize { get; set; } = 5f;
 		public float nearClipPlane { get; set; } = 0.3f;
-		public float farClipPlane { get; set; } = 1000f;
 
 		static readonly List<Camera> cameras = new List<Camera>();
 
@@ -63,12 +62,6 @@ namespace UnityEngine
 			Vector3 v = WorldToViewport(position);
 			return new Vector3(v.x * pixelWidth, v.y * pixelHeight, v.z);
 		}
-
-		public Vector3 ScreenToWorldPoint(Vector3 position) {
-			return ViewportToWorld(new Vector3(position.x / pixelWidth, position.y / pixelHeight, position.z));
-		}
-
-		public Vector3 ViewportToWorldPoint(Vector3 position) { return ViewportToWorld(position); }
 
 		// from the near plane, away from the camera
 		public Ray ScreenPointToRay(Vector3 position) {

@@ -4,9 +4,5 @@ namespace UnityEngine
 	public class Debug
 	{
 		public static void Log(object message) { EngineLoop.log(message != null ? message.ToString() : "Null"); }
-
-		public static void LogWarning(object message) { EngineLoop.log("Warning: " + (message != null ? message.ToString() : "Null")); }
-
-		public static void LogError(object message) { EngineLoop.log("Error: " + (message != null ? message.ToString() : "Null")); }
 	}
 }

@@ -8,7 +8,6 @@ namespace UnityEngine
 		// replaced, never changed in place: a shallow copy made by Instantiate must not share changes
 		Dictionary<string, Color> colors = new Dictionary<string, Color> { { "_Color", Color.white } };
 		Dictionary<string, float> floats = new Dictionary<string, float>();
-		Dictionary<string, Texture> textures = new Dictionary<string, Texture>();
 		Dictionary<string, Vector2> offsets = new Dictionary<string, Vector2>();
 		internal Renderer instanceOf; // the renderer that made this copy for its own `material`
 
@@ -19,7 +18,6 @@ namespace UnityEngine
 			shader = source.shader;
 			colors = new Dictionary<string, Color>(source.colors);
 			floats = new Dictionary<string, float>(source.floats);
-			textures = new Dictionary<string, Texture>(source.textures);
 			offsets = new Dictionary<string, Vector2>(source.offsets);
 		}
 
@@ -30,13 +28,7 @@ namespace UnityEngine
 			set { SetColor("_Color", value); }
 		}
 
-		public Texture mainTexture {
-			get { return GetTexture("_MainTex"); }
-			set { SetTexture("_MainTex", value); }
-		}
-
 		public Vector2 mainTextureOffset {
-			get { return GetTextureOffset("_MainTex"); }
 			set { SetTextureOffset("_MainTex", value); }
 		}
 
@@ -44,13 +36,8 @@ namespace UnityEngine
 		public Color GetColor(string name) { Color v; colors.TryGetValue(name, out v); return v; }
 
 		public void SetFloat(string name, float value) { floats = With(floats, name, value); }
-		public float GetFloat(string name) { float v; floats.TryGetValue(name, out v); return v; }
-
-		public void SetTexture(string name, Texture value) { textures = With(textures, name, value); }
-		public Texture GetTexture(string name) { Texture v; textures.TryGetValue(name, out v); return v; }
 
 		public void SetTextureOffset(string name, Vector2 value) { offsets = With(offsets, name, value); }
-		public Vector2 GetTextureOffset(string name) { Vector2 v; offsets.TryGetValue(name, out v); return v; }
 
 		static Dictionary<string, T> With<T>(Dictionary<string, T> values, string name, T value) {
 			var copy = new Dictionary<string, T>(values);

@@ -19,52 +19,30 @@ namespace UnityEngine
 		public bool updateRotation { get; set; } = true;
 		public bool isStopped { get; set; }
 
-		public Vector3 velocity { get; private set; }
 		public Vector3 desiredVelocity { get; private set; }
-		public float remainingDistance { get; private set; }
-		public bool hasPath { get { return pathSet; } }
-		public bool pathPending { get { return false; } }
 		public bool isOnOffMeshLink { get { return false; } }
 		public OffMeshLinkData currentOffMeshLinkData { get { return new OffMeshLinkData(); } }
 
-		public Vector3 nextPosition {
-			get { return nextPosSet ? nextPos : transform.position; }
-			set {
-				nextPos = value;
-				nextPosSet = true;
-			}
-		}
+		public Vector3 nextPosition { get { return nextPosSet ? nextPos : transform.position; } }
 
-		public Vector3 destination {
-			get { return pathSet ? target : transform.position; }
-			set { SetDestination(value); }
-		}
+		public Vector3 destination { get { return pathSet ? target : transform.position; } }
 
 		public bool SetDestination(Vector3 target) {
 			this.target = target;
 			pathSet = true;
-			remainingDistance = Vector3.Distance(nextPosition, target);
 			return true;
 		}
 
 		public void Stop() {
 			isStopped = true;
-			velocity = desiredVelocity = Vector3.zero;
+			desiredVelocity = Vector3.zero;
 		}
 
 		public void Resume() { isStopped = false; }
 
 		public void ResetPath() {
 			pathSet = false;
-			remainingDistance = 0f;
-			velocity = desiredVelocity = Vector3.zero;
-		}
-
-		public bool Warp(Vector3 newPosition) {
-			transform.position = newPosition;
-			nextPosSet = false;
-			ResetPath();
-			return true;
+			desiredVelocity = Vector3.zero;
 		}
 
 		public void CompleteOffMeshLink() { }
@@ -78,23 +56,20 @@ namespace UnityEngine
 		void Update() {
 			Vector3 position = nextPosition;
 			if (!pathSet || isStopped) {
-				velocity = desiredVelocity = Vector3.zero;
+				desiredVelocity = Vector3.zero;
 				return;
 			}
 			Vector3 toTarget = target - position;
 			float distance = toTarget.magnitude;
 			if (distance <= stoppingDistance || distance < 1E-05f) {
-				remainingDistance = distance;
-				velocity = desiredVelocity = Vector3.zero;
+				desiredVelocity = Vector3.zero;
 				return;
 			}
 			Vector3 direction = toTarget / distance;
 			float deltaTime = Time.deltaTime;
 			float step = Mathf.Min(speed * deltaTime, distance - stoppingDistance);
 			desiredVelocity = direction * speed;
-			velocity = deltaTime > 0f ? direction * (step / deltaTime) : Vector3.zero;
 			position += direction * step;
-			remainingDistance = distance - step;
 			if (updatePosition) {
 				transform.position = position;
 				nextPosSet = false;

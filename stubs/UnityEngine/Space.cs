@@ -1,9 +1,8 @@
-// Stand-in for the Unity engine: Space, the coordinate space of Transform.Rotate and Translate.
+// Stand-in for the Unity engine: Space, the coordinate space of Transform.Rotate (the scripts turn in their own).
 namespace UnityEngine
 {
 	public enum Space
 	{
-		World,
-		Self
+		Self = 1
 	}
 }

@@ -92,11 +92,6 @@ namespace UnityEngine
 			set { localScl = value; }
 		}
 
-		public Vector3 localEulerAngles {
-			get { return localRot.eulerAngles; }
-			set { localRot = Quaternion.Euler(value); }
-		}
-
 		// world values
 
 		public Vector3 position {
@@ -109,11 +104,6 @@ namespace UnityEngine
 			set { localRot = parentTransform != null ? Quaternion.Inverse(parentTransform.rotation) * value : value; }
 		}
 
-		public Vector3 eulerAngles {
-			get { return rotation.eulerAngles; }
-			set { rotation = Quaternion.Euler(value); }
-		}
-
 		public Vector3 lossyScale {
 			get {
 				Vector3 p = parentTransform != null ? parentTransform.lossyScale : Vector3.one;
@@ -121,10 +111,7 @@ namespace UnityEngine
 			}
 		}
 
-		public Vector3 forward {
-			get { return rotation * Vector3.forward; }
-			set { rotation = Quaternion.LookRotation(value); }
-		}
+		public Vector3 forward { get { return rotation * Vector3.forward; } }
 
 		public Vector3 right { get { return rotation * Vector3.right; } }
 
@@ -151,37 +138,17 @@ namespace UnityEngine
 			return Unscale(localScl, Quaternion.Inverse(localRot) * (p - localPos));
 		}
 
-		public Vector3 TransformVector(Vector3 vector) {
-			Vector3 v = localRot * Scale(localScl, vector);
-			return parentTransform != null ? parentTransform.TransformVector(v) : v;
-		}
-
 		public Vector3 InverseTransformVector(Vector3 vector) {
 			Vector3 v = parentTransform != null ? parentTransform.InverseTransformVector(vector) : vector;
 			return Unscale(localScl, Quaternion.Inverse(localRot) * v);
 		}
 
-		public Vector3 TransformDirection(Vector3 direction) { return rotation * direction; }
-
-		public Vector3 InverseTransformDirection(Vector3 direction) { return Quaternion.Inverse(rotation) * direction; }
-
 		// movement
-
-		public void Translate(Vector3 translation) { Translate(translation, Space.Self); }
-
-		public void Translate(Vector3 translation, Space relativeTo) {
-			position = position + (relativeTo == Space.Self ? TransformDirection(translation) : translation);
-		}
 
 		public void Rotate(Vector3 eulers) { Rotate(eulers, Space.Self); }
 
-		public void Rotate(Vector3 eulers, Space relativeTo) {
-			Quaternion q = Quaternion.Euler(eulers);
-			if (relativeTo == Space.Self)
-				localRot = localRot * q;
-			else
-				rotation = q * rotation;
-		}
+		// in the object's own space, the only one that the scripts use
+		public void Rotate(Vector3 eulers, Space relativeTo) { localRot = localRot * Quaternion.Euler(eulers); }
 
 		public void LookAt(Transform target) { LookAt(target.position); }
 
