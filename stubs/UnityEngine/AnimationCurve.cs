@@ -13,14 +13,11 @@ namespace UnityEngine
 		public AnimationCurve(params Keyframe[] keys) { this.keys = keys; }
 
 		public Keyframe[] keys {
-			get { return (Keyframe[])curveKeys.Clone(); }
 			set {
 				curveKeys = (Keyframe[])value.Clone();
 				Array.Sort(curveKeys, (a, b) => a.time.CompareTo(b.time));
 			}
 		}
-
-		public int length { get { return curveKeys.Length; } }
 
 		public static AnimationCurve Linear(float timeStart, float valueStart, float timeEnd, float valueEnd) {
 			float tangent = (valueEnd - valueStart) / (timeEnd - timeStart);

@@ -45,8 +45,6 @@ namespace UnityEngine
 		// in the live scene: not destroyed and not part of a prefab tree
 		internal bool inScene { get { return !destroyed && !ownTransform.root.gameObject.prefab; } }
 
-		public bool CompareTag(string tag) { return this.tag == tag; }
-
 		public void SetActive(bool value) {
 			if (active == value)
 				return;
@@ -112,33 +110,11 @@ namespace UnityEngine
 			return null;
 		}
 
-		public T[] GetComponents<T>() {
-			var list = new List<T>();
-			foreach (Component c in components)
-				if (c is T t)
-					list.Add(t);
-			return list.ToArray();
-		}
-
-		public Component[] GetComponents(Type type) {
-			var list = new List<Component>();
-			foreach (Component c in components)
-				if (type.IsInstanceOfType(c))
-					list.Add(c);
-			return list.ToArray();
-		}
-
 		public T GetComponentInChildren<T>() { return GetComponentInChildren<T>(false); }
 
 		public T GetComponentInChildren<T>(bool includeInactive) {
 			T[] all = GetComponentsInChildren<T>(includeInactive);
 			return all.Length > 0 ? all[0] : default(T);
-		}
-
-		public Component GetComponentInChildren(Type type) {
-			var list = new List<Component>();
-			CollectInChildren(type, false, list);
-			return list.Count > 0 ? list[0] : null;
 		}
 
 		public T[] GetComponentsInChildren<T>() { return GetComponentsInChildren<T>(false); }
@@ -152,12 +128,6 @@ namespace UnityEngine
 			return result;
 		}
 
-		public Component[] GetComponentsInChildren(Type type, bool includeInactive = false) {
-			var list = new List<Component>();
-			CollectInChildren(type, includeInactive, list);
-			return list.ToArray();
-		}
-
 		void CollectInChildren(Type type, bool includeInactive, List<Component> list) {
 			if (!includeInactive && !activeInHierarchy)
 				return;
@@ -166,35 +136,6 @@ namespace UnityEngine
 					list.Add(c);
 			foreach (Transform child in ownTransform.children)
 				child.gameObject.CollectInChildren(type, includeInactive, list);
-		}
-
-		public T GetComponentInParent<T>() { return (T)(object)GetComponentInParent(typeof(T)); }
-
-		public Component GetComponentInParent(Type type) {
-			for (Transform t = ownTransform; t != null; t = t.parent) {
-				Component c = t.gameObject.GetComponent(type);
-				if (c != null)
-					return c;
-			}
-			return null;
-		}
-
-		// Find: by name among the active objects of the scene; a name with '/' is a path
-		public static GameObject Find(string name) {
-			string[] parts = name.Split('/');
-			string last = parts[parts.Length - 1];
-			foreach (GameObject go in EngineLoop.objects) {
-				if (go.objectName != last || !go.activeInHierarchy)
-					continue;
-				Transform t = go.transform.parent;
-				int i = parts.Length - 2;
-				for (; i >= 0 && parts[i] != ""; i--, t = t.parent)
-					if (t == null || t.name != parts[i])
-						break;
-				if (i < 0 || (parts[i] == "" && t == null))
-					return go;
-			}
-			return null;
 		}
 	}
 }

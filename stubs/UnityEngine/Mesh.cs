@@ -30,12 +30,10 @@ namespace UnityEngine
 		}
 
 		public Vector3[] normals {
-			get { return (Vector3[])meshNormals.Clone(); }
 			set { meshNormals = (Vector3[])value.Clone(); }
 		}
 
 		public Vector2[] uv {
-			get { return (Vector2[])meshUv.Clone(); }
 			set { meshUv = (Vector2[])value.Clone(); }
 		}
 
@@ -46,7 +44,6 @@ namespace UnityEngine
 
 		// setting the triangles recalculates the bounds, as in Unity
 		public int[] triangles {
-			get { return (int[])meshTriangles.Clone(); }
 			set {
 				meshTriangles = (int[])value.Clone();
 				RecalculateBounds();
@@ -56,15 +53,6 @@ namespace UnityEngine
 		public int vertexCount { get { return meshVertices.Length; } }
 
 		public Bounds bounds { get; set; }
-
-		public void Clear() {
-			meshVertices = new Vector3[0];
-			meshNormals = new Vector3[0];
-			meshUv = new Vector2[0];
-			meshColors = new Color[0];
-			meshTriangles = new int[0];
-			bounds = new Bounds();
-		}
 
 		public void RecalculateBounds() {
 			if (meshVertices.Length == 0) {

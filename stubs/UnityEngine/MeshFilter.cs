@@ -5,11 +5,6 @@ namespace UnityEngine
 	{
 		Mesh shared;
 
-		public Mesh sharedMesh {
-			get { return shared; }
-			set { shared = value; }
-		}
-
 		// as in Unity: on first use a copy of the shared mesh (or a new one), this filter's own from then on
 		public Mesh mesh {
 			get {

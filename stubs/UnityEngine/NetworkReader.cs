@@ -8,10 +8,6 @@ namespace UnityEngine.Networking
 
 		public NetworkReader(byte[] buffer) { this.buffer = buffer; }
 
-		public uint Position { get { return (uint)position; } }
-
-		public int Length { get { return buffer.Length; } }
-
 		public byte ReadByte() {
 			if (position >= buffer.Length)
 				throw new System.IndexOutOfRangeException("NetworkReader:ReadByte out of range:" + ToString());

@@ -7,12 +7,8 @@ namespace UnityEngine.Networking
 	{
 		readonly MemoryStream stream = new MemoryStream();
 
-		public short Position { get { return (short)stream.Position; } }
-
 		// Unity hands out its internal buffer; here it is exactly the bytes written
 		public byte[] AsArray() { return stream.ToArray(); }
-
-		public byte[] ToArray() { return stream.ToArray(); }
 
 		public void Write(byte value) { stream.WriteByte(value); }
 

@@ -15,11 +15,10 @@ namespace UnityEngine
 		public Color startColor { get; set; } = Color.white;
 		public float startSize { get; set; } = 1f;
 		public float startLifetime { get; set; } = 5f;
-		public bool isPlaying { get; private set; }
 
-		public void Play() { isPlaying = true; }
+		public void Play() { }
 
-		public void Stop() { isPlaying = false; }
+		public void Stop() { }
 
 		public void Clear() { }
 

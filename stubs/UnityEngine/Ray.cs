@@ -11,17 +11,9 @@ namespace UnityEngine
 			rayDirection = direction.normalized;
 		}
 
-		public Vector3 origin {
-			get { return rayOrigin; }
-			set { rayOrigin = value; }
-		}
+		public Vector3 origin { get { return rayOrigin; } }
 
-		public Vector3 direction {
-			get { return rayDirection; }
-			set { rayDirection = value.normalized; }
-		}
-
-		public Vector3 GetPoint(float distance) { return rayOrigin + rayDirection * distance; }
+		public Vector3 direction { get { return rayDirection; } }
 
 		public override string ToString() { return "Origin: " + rayOrigin + ", Dir: " + rayDirection; }
 	}

@@ -1,14 +1,8 @@
-// Stand-in for the Unity engine: RenderTexture, only its size.
+// Stand-in for the Unity engine: RenderTexture, a target that nothing is drawn into.
 namespace UnityEngine
 {
 	public class RenderTexture : Texture
 	{
-		public RenderTexture(int width, int height, int depth) {
-			this.width = width;
-			this.height = height;
-			this.depth = depth;
-		}
-
-		public int depth { get; set; }
+		public RenderTexture(int width, int height, int depth) { }
 	}
 }

@@ -1,11 +1,8 @@
-// Stand-in for the Unity engine: Texture, only its size.
+// Stand-in for the Unity engine: Texture, an image that holds nothing.
 namespace UnityEngine
 {
 	public class Texture : Object
 	{
 		protected Texture() { }
-
-		public virtual int width { get; set; }
-		public virtual int height { get; set; }
 	}
 }
