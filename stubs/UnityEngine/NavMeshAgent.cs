@@ -7,23 +7,18 @@ namespace UnityEngine
 	{
 		Vector3 target;
 		bool pathSet;
-		Vector3 nextPos;
-		bool nextPosSet;
 
 		public float speed { get; set; } = 3.5f;
 		public float stoppingDistance { get; set; }
 		public float baseOffset { get; set; }
 		public int areaMask { get; set; } = NavMesh.AllAreas;
 		public int avoidancePriority { get; set; } = 50;
-		public bool updatePosition { get; set; } = true;
 		public bool updateRotation { get; set; } = true;
 		public bool isStopped { get; set; }
 
 		public Vector3 desiredVelocity { get; private set; }
 		public bool isOnOffMeshLink { get { return false; } }
 		public OffMeshLinkData currentOffMeshLinkData { get { return new OffMeshLinkData(); } }
-
-		public Vector3 nextPosition { get { return nextPosSet ? nextPos : transform.position; } }
 
 		public Vector3 destination { get { return pathSet ? target : transform.position; } }
 
@@ -48,13 +43,10 @@ namespace UnityEngine
 		public void CompleteOffMeshLink() { }
 
 		// a disabled agent leaves the NavMesh and loses its path
-		void OnDisable() {
-			nextPosSet = false;
-			ResetPath();
-		}
+		void OnDisable() { ResetPath(); }
 
 		void Update() {
-			Vector3 position = nextPosition;
+			Vector3 position = transform.position;
 			if (!pathSet || isStopped) {
 				desiredVelocity = Vector3.zero;
 				return;
@@ -69,14 +61,7 @@ namespace UnityEngine
 			float deltaTime = Time.deltaTime;
 			float step = Mathf.Min(speed * deltaTime, distance - stoppingDistance);
 			desiredVelocity = direction * speed;
-			position += direction * step;
-			if (updatePosition) {
-				transform.position = position;
-				nextPosSet = false;
-			} else {
-				nextPos = position;
-				nextPosSet = true;
-			}
+			transform.position = position + direction * step;
 			var flat = new Vector3(direction.x, 0f, direction.z);
 			if (updateRotation && flat.sqrMagnitude > 1E-06f)
 				transform.rotation = Quaternion.LookRotation(flat);
