@@ -16,8 +16,8 @@ public static class BattleData {
 	};
 	static readonly int[] structurePrices = { 100, 150, 75, 150, 100, 100, 100, 200, 150, 150, 200 };
 	static readonly float[] structureTimes = { 5f, 6f, 4f, 6f, 6f, 6f, 5f, 8f, 8f, 8f, 8f };
-	// A repair costs a mineral for each point of health it gives back, and a full one takes
-	// health * health / (price * repairSpeed) seconds (Structure.Update): 10 s for the refinery.
+	// A repair costs the price times the share of health it gives back, and a full one takes
+	// health / repairSpeed seconds (Structure.Update): 5 s.
 	const float STRUCTURE_HEALTH = 200f;
 	const float REPAIR_SPEED = 40f;
 	// Indices of the structures each one needs, ready.

@@ -200,12 +200,11 @@ public class AIController : AObject {
 				controlPoints.Add(controlPoint);
 		} else {
 			if (controlPoints.Contains(controlPoint)) {
-				// The main point is re-picked before removal, so the lost point can still win the
-				// vote while it is in the list.
+				controlPoints.Remove(controlPoint);
+
+				// The main point is re-picked after removal, so the lost point can't win the vote.
 				if (controlPoint == mainPoint)
 					UpdateMainPoint();
-
-				controlPoints.Remove(controlPoint);
 
 				// With no control points left the controller stops updating.
 				if (controlPoints.Count == 0)

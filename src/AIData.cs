@@ -523,10 +523,11 @@ public class AIData : MonoBehaviour {
 			public float airDamage;
 
 			/// <summary>
-			/// With zero hit points this divides by zero.
+			/// With zero hit points this divides by zero. Overkill leaves a dead element at 0, not
+			/// below.
 			/// </summary>
 			public float hitPointsRate {
-				get { return 1f - injury / hitPoints; }
+				get { return Mathf.Max(0f, 1f - injury / hitPoints); }
 			}
 
 			public bool alive {

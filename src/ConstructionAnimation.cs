@@ -206,7 +206,9 @@ public class ConstructionAnimation : AObject
         switch (state)
         {
             case State.Openning:
-                if (timer > 0f)
+                // A reversal can leave no time at all (Stop then Play in one frame), which still
+                // has to end the state.
+                if (timer >= 0f)
                 {
                     timer -= deltaTime;
                     // While hidden, only the timer advances. SetVisible places the platform
@@ -244,7 +246,7 @@ public class ConstructionAnimation : AObject
                 }
                 break;
             case State.Closing:
-                if (timer > 0f)
+                if (timer >= 0f)
                 {
                     timer -= deltaTime;
                     if (visible)

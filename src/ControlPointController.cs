@@ -193,7 +193,7 @@ public class ControlPointController : AObject
         this.selfControlled = selfControlled;
 
         power = 1;
-        controlPoint.SetProgress(power);
+        controlPoint.SetProgress(1 - power);
     }
 
     public void OnFactionSet(Faction faction)
@@ -201,7 +201,7 @@ public class ControlPointController : AObject
         challenger = null;
         occupants = 0;
         power = 1;
-        controlPoint.SetProgress(power);
+        controlPoint.SetProgress(1 - power);
     }
 
     /// <summary>

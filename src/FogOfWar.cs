@@ -374,7 +374,7 @@ public class FogOfWar : AObject
 
 	private float GetAlphaValue(Vector3 point, float defaultAlpha)
 	{
-		Vector3 position = fogMapRootPoint.InverseTransformVector(point) - offsetPoint;
+		Vector3 position = fogMapRootPoint.InverseTransformPoint(point) - offsetPoint;
 
 		// Uses the nearest cell. Points off the grid keep full fog.
 		int x = Mathf.RoundToInt(position.x / fogMapDefinition);

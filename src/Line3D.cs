@@ -138,7 +138,7 @@ public class Line3D : AObject
 
 	private Vector3 CalculateVertex(Vector3 location, Vector3 direction, float height, Vector3 normal)
 	{
-		return location + Quaternion.Euler(normal * 90) * direction * height/2;
+		return location + Quaternion.Euler(normal * 90) * direction * height;
 	}
 
 

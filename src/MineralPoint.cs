@@ -46,11 +46,12 @@ public class MineralPoint : AObject
 
 	public MiningPoint GetMiningPoint(Vector3 location)
 	{
-		// Stepping by 2 spreads successive workers across crystals; with 4 crystals the ids cycle
-		// 2,0,2,0, so an even count leaves odd crystals unused.
+		// Stepping by 2 spreads successive workers across crystals. On an even count the step
+		// keeps to one half of them, so each pass moves on by one: with 4 the ids run 2,1,3,2,0,3.
 		crystalTicks += NEXT_CRYSTAL_OFFSET;
 
-		var id = crystalTicks % crystals.Length;
+		var shift = crystals.Length % NEXT_CRYSTAL_OFFSET == 0 ? crystalTicks / crystals.Length : 0;
+		var id = (crystalTicks + shift) % crystals.Length;
 		var crysral = crystals[id];
 
 		return new MiningPoint(Map.GetNavMeshPoint(crysral.miningLocation, 48, 1.0f), crysral.position, id);

@@ -158,7 +158,7 @@ public class PlayerContoller : MonoBehaviour {
 		hud.disableUpgradesButton = !faction.constructor.CheckStructureAvailability(ARMORY_INDEX);
 
         unitRenderer = UnitRenderer.Find();
-		// unitRenderer may be absent; UpdateSelectionButton still calls it whenever units exist.
+		// unitRenderer may be absent; the selection button then gets no icon.
 		if (unitRenderer != null) {
 			unitRenderer.SetColorScheme (faction.colorSchemeId);
 		}
@@ -688,7 +688,8 @@ public class PlayerContoller : MonoBehaviour {
             UISelectionButtonView selectionButtonView = hud.selectionButton.view as UISelectionButtonView;
             selectionButtonView.SetParams (unitSelection.unitsCount);
             Unit avarageUnit = unitSelection.GetAverageUnit ();
-            unitRenderer.RenderUnit (avarageUnit.platform.componentIndex, avarageUnit.weapon.componentIndex, selectionButtonView.icon);
+            if (unitRenderer != null)
+                unitRenderer.RenderUnit (avarageUnit.platform.componentIndex, avarageUnit.weapon.componentIndex, selectionButtonView.icon);
             hud.disableSelectionButton = false;
         } else {
             hud.disableSelectionButton = true;

@@ -121,7 +121,7 @@ public class Structure : Target {
 					if (cash > 0) {
 						if (faction.Payment(cash)) {
 							repairingBalance -= cash;
-							RestoreHealth(cash / health);
+							RestoreHealth((float)cash / price);
 							if (statusBar != null) statusBar.SetStatus(heathRate);
 						} else {
 							// A failed payment falls back to Repairable and keeps the unpaid

@@ -41,7 +41,7 @@ public class StructureTutorialStage : TutorialStage
 			}
 			else
 			{
-				if(selectedPlatform.structure != null)
+				if(selectedPlatform != null && selectedPlatform.structure != null)
 				{
 					selectedPlatform = tutorial.playerStartPoint.GetOptimalStrategicPlatform();
 					if(selectedPlatform != null) 

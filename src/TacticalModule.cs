@@ -271,10 +271,10 @@ public class TacticalModule : AIModule
 
                         KeyPoint.KeyPath path = keyPoint.GetPath(attackZone.point, squad.type);
 
-                        KeyPoint nextPoint = path.GetNextPoint();
+                        KeyPoint nextPoint = path != null ? path.GetNextPoint() : null;
 
                         // The squad advances one key point along the path per planning tick. A
-                        // null next point means there is no further step to take.
+                        // null next point, or no path of its type, means there is no step to take.
                         if (nextPoint != null)
                             squad.position = zonesMap[nextPoint].GetLocation(squad);
                     }

@@ -116,9 +116,9 @@ public class TechnologyModule : AIModule
     {
         float requirement = 0f;
         int structureIndex = 0;
-        // Starts from structure index 0 and walks its prerequisite chain; cost per unit of
+        // The structure the module builds next, after its prerequisite chain; cost per unit of
         // construction time is the demand rate.
-        if (GetRequiredStructure(ref structureIndex))
+        if (GetNextStructureIndex(ref structureIndex))
         {
             Structure structure = faction.constructor.GetStructureByIndex(structureIndex);
             requirement += structure.price / structure.constructionTime;
@@ -240,8 +240,9 @@ public class TechnologyModule : AIModule
     }
 
     /// <summary>
-    /// The order list takes precedence. If its head is already owned, nothing is built until
-    /// OnStructureConstructed removes that head; until then it returns false.
+    /// The order list takes precedence. If its head is still under construction, nothing is built
+    /// until OnStructureConstructed removes that head; a head already built is dropped. Both
+    /// return false.
     /// </summary>
     private bool GetNextStructureIndex(ref int structureIndex)
     {
@@ -251,7 +252,11 @@ public class TechnologyModule : AIModule
             Structure structure = faction.constructor.structures[structureIndex];
             for (int i = 0; i < structures.Count; i++)
                 if (structures[i].name == structure.name)
+                {
+                    if (structures[i].ready)
+                        orderList.RemoveAt(FIRST_ELEMENT);
                     return false;
+                }
 
             return GetRequiredStructure(ref structureIndex);
         }
@@ -344,9 +349,7 @@ public class TechnologyModule : AIModule
 
     private int GetOptimalWeapon(bool[] activeWeaponsMask)
     {
-        // Weapons go through GetMostEffectivePlatform with the weapons mask; the returned index
-        // must be valid for activeWeaponsMask.
-        int mostEffectiveWeapon = data.GetMostEffectivePlatform(controller.targets, availableWeaponsMask);
+        int mostEffectiveWeapon = data.GetMostEffectiveWeapon(controller.targets, availableWeaponsMask);
         if (activeWeaponsMask[mostEffectiveWeapon])
             return data.GetOptimalWeapon(enemiesPlatformMask, availableWeaponsMask);
         else return mostEffectiveWeapon;

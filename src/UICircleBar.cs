@@ -12,7 +12,8 @@ public class UICircleBar : AObject
     private Mesh mesh;
     private Color[] colors;
 
-    private float progress;
+    // The mesh is built full, so the progress it shows starts at 1.
+    private float progress = 1f;
 
     //--------------------------------------------------------------------------------
     private Renderer circleRendererReference;

@@ -4,6 +4,7 @@ using System.Linq;
 using UnityEngine;
 using Xunit;
 using Phase = AIData.Opening.Phase;
+using B = TechnologyModule.Buildings;
 
 /// <summary>
 /// The computer opponents (host/AiPrefabs: Easy, Normal, Hard) and the custom game's modes.
@@ -247,6 +248,55 @@ public class AiTests : HostFixture {
 			lab.Destroy();
 		Assert.True(computer.militaryModule.GetOptimalUnit(ref unit));
 		Assert.Equal(new[] { 0, 1 }, new[] { unit.platformIndex, unit.weaponIndex }); // wheels+cannon
+	}
+
+	// ---------------------------------------------------------------- technology
+
+	// The technology module, with the controller stopped: what it builds next is what it asks
+	// money for; a head of its order list that stands built already is passed over; with no list
+	// it researches the weapon that counters the platforms it has seen.
+	[Fact]
+	public void TheTechnologyModuleFollowsItsOrderListAndResearchesACounter() {
+		Faction player, enemy;
+		AIController computer = StartAgainstComputer(out player, out enemy);
+		computer.enabled = false;
+		TechnologyModule technology = computer.technologyModule;
+		technology.SetItensity(1f);
+		enemy.SetResources(1000);
+
+		// a depot: 75 in 4 s
+		technology.SetOrderList(new List<B> { B.Supply });
+		Assert.Equal(75f / 4f, technology.GetEconomicRequirement(), 3);
+
+		technology.SetOrderList(new List<B> { B.Refinery, B.Supply });
+		technology.UpdateModule();
+		technology.UpdateModule();
+		Assert.Contains(enemy.elements, e => e.name == "Depot");
+
+		// wings seen: rockets, which need the rocket lab (built at the centre, the base is full)
+		Map.Find().controlPoints[1].SetFaction(enemy);
+		MakeStructure(enemy, computer.mainPoint, (int)Scenario.Construction.Factory);
+		MakeStructure(enemy, computer.mainPoint, (int)Scenario.Construction.CannonLab);
+		technology.ResetOrderList();
+		foreach (Unit flier in MakeUnits(player, 2, 2, 0, -10f, 15f))
+			computer.AddTarget(flier);
+		technology.UpdateModule();
+		Assert.Contains(enemy.elements, e => e.name == "RocketLab");
+	}
+
+	// The main point is the one with the most structures; when it is lost, a point still held
+	// takes its place.
+	[Fact]
+	public void ALostMainPointHandsItsPlaceToAPointStillHeld() {
+		Faction player, enemy;
+		AIController computer = StartAgainstComputer(out player, out enemy);
+		ControlPoint home = computer.mainPoint, centre = Map.Find().controlPoints[1];
+		centre.SetFaction(enemy);
+		foreach (Structure structure in enemy.elements.OfType<Structure>().ToArray())
+			structure.Destroy();
+		home.SetFaction(player);
+		Assert.Equal(new[] { centre }, computer.controlPoints);
+		Assert.Equal(centre, computer.mainPoint);
 	}
 
 	// ---------------------------------------------------------------- phases

@@ -181,7 +181,17 @@ public class BattleTests : HostFixture {
 		Assert.Contains("  Factory (-18.5, 3.5) health 100% Construction", Run("show"));
 		Assert.True(hud.show);
 
-		Wait(6f);
+		// the platform opens for the construction; stopped and played again in one frame, it is
+		// open again at once
+		ConstructionAnimation animation = factory.platform.constructionAnimation;
+		Wait(1.1f);
+		Assert.Equal(ConstructionAnimation.State.Constructing, animation.state);
+		factory.platform.SetMode(Platform.Mode.Default);
+		factory.platform.SetMode(Platform.Mode.Construction);
+		Wait(0.1f);
+		Assert.Equal(ConstructionAnimation.State.Constructing, animation.state);
+
+		Wait(5f);
 		Assert.True(factory.ready);
 		// the refinery given at the start counts too
 		Assert.Equal(2, player.statistics.structures);
@@ -207,13 +217,15 @@ public class BattleTests : HostFixture {
 		int resources = player.resources;
 		Tap("structureScreen/repairButton");
 		Assert.Equal(Structure.State.Repairing, refinery.state);
-		Wait(3f);
+		Wait(2f);
 		Assert.True(refinery.heathRate > 0.5f);
 		Assert.True(player.resources < resources);
 
-		Wait(4f);
+		// half the health back for half the price, in half of health / repairSpeed after a second
+		Wait(2f);
 		Assert.Equal(1f, refinery.heathRate, 3);
 		Assert.Equal(Structure.State.Default, refinery.state);
+		Assert.InRange(resources - player.resources, 50, 51); // the last mineral is paid whole
 
 		TapAt(-25.5f, 3.5f);
 		resources = player.resources;

@@ -94,6 +94,33 @@ public class TutorialTests : HostFixture {
 		Assert.False(UnityEngine.Object.FindObjectOfType<DominationScreen>().tutorialDialog.show);
 	}
 
+	// Other structures than the factory: the pointer moves on to a free platform while there is
+	// one, and with none left another structure is still built whole: a refinery's harvester
+	// goes to work.
+	[Fact]
+	public void OtherStructuresMoveThePointerToAFreePlatformWhileThereIsOne() {
+		StartTutorial();
+		player.SetResources(1000);
+		for (int i = 0; i < 3; i++) {
+			Platform platform = tutorial.playerStartPoint.platforms.Single(p => Near(p.position, tutorial.pointer.position));
+			Tap(platform.position);
+			Assert.Equal("", Run("tap buildingsButtons[2]"));
+			Assert.IsType<Supply>(platform.structure);
+		}
+		Assert.All(tutorial.playerStartPoint.platforms, p => Assert.NotNull(p.structure));
+
+		Vector3 position = tutorial.playerStartPoint.platforms.First(p => p.structure is Supply).position;
+		Tap(position);
+		Assert.Equal("", Run("tap removeButton"));
+		Tap(position);
+		Assert.Equal("", Run("tap buildingsButtons[0]"));
+		Assert.IsType<StructureTutorialStage>(tutorial.stages[0]);
+		Wait(7f);
+		Harvester[] harvesters = player.elements.OfType<Harvester>().ToArray();
+		Assert.Equal(2, harvesters.Length);
+		Assert.All(harvesters, h => Assert.NotEqual(Harvester.State.None, h.state));
+	}
+
 	[Fact]
 	public void QuitFromThePauseMenuReturnsToTheCampaignMap() {
 		StartTutorial();
