@@ -380,7 +380,7 @@ public class AIController : AObject {
 					int spotsCoefficient = economicModule.GetResourcesSpots(controlPoint) - freePlatforms;
 					if (spotsCoefficient < 0 || spotsCoefficient <= resourceSpotCoefficient) {
 						var platformsCoefficient = GetPlatformsRatio(freePlatforms, controlPoint.platforms.Length);
-						if (platformsCoefficient < platformCoefficient) {
+						if (spotsCoefficient < resourceSpotCoefficient || platformsCoefficient < platformCoefficient) {
 							resourceSpotCoefficient = spotsCoefficient;
 							platformCoefficient = platformsCoefficient;
 							result = controlPoint;

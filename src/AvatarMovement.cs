@@ -189,7 +189,7 @@ public class AvatarMovement : Movement
 		endJumpPoint = pointB;
 		jumpHeight = endJumpPoint.y - startJumpPoint.y;
 		// Jump time uses horizontal distance only; 6 units at jumpingSpeed 3 takes 2 seconds.
-		jumpTime = Vector3.Distance(position, new Vector3(endJumpPoint.x, position.y, endJumpPoint.z))/jumpingSpeed;
+		jumpTime = Vector3.Distance(startJumpPoint, new Vector3(endJumpPoint.x, startJumpPoint.y, endJumpPoint.z))/jumpingSpeed;
 		jumpTimer = 0;
 
 		onJumpFlag = true;

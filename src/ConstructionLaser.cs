@@ -181,7 +181,7 @@ public class ConstructionLaser : AObject {
 
     private void OnDrawGizmosSelected() {
         Gizmos.color = Color.yellow;
-        Gizmos.DrawWireCube(position + bounds.center, bounds.extents);
+        Gizmos.DrawWireCube(position + bounds.center, bounds.size);
     }
 
     private class LaserRay {

@@ -21,7 +21,7 @@ public class FPSCounter : MonoBehaviour
       // Mean of per-frame rates over about one second, e.g. frames at 60, 50 and 40 give 50.
       textLabel.text = string.Format("FPS : {0}", Mathf.RoundToInt(fps / framesCount));
 
-      timer -= (1.0f + deltaTime);
+      timer -= (1.0f - deltaTime);
       // The current frame starts the next window, so the count restarts at 1.
       fps = 1.0f / Time.unscaledDeltaTime;
       framesCount = 1;

@@ -59,9 +59,9 @@ public class GameCenterAdapter : NetworkAdapter
 		}
 		else
 		{
-			// Without a host from the service, both peers pick by comparing id hash codes, so each
-			// should reach the same choice.
-			hostId = playerId.GetHashCode() > opponentId.GetHashCode() ? playerId : opponentId;
+			// Without a host from the service, both peers pick by comparing the ids themselves, so
+			// each reaches the same choice.
+			hostId = string.CompareOrdinal(playerId, opponentId) > 0 ? playerId : opponentId;
 		}
 
 		OnHostInitiated(true);

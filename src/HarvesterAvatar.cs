@@ -118,14 +118,14 @@ public class HarvesterAvatar : Target {
     }
 
 	/// <summary>
-	/// Return maps to Loaded; Follow, Upload and None all map to Default, so finishing an upload
+	/// Return and Upload map to Loaded; Follow and None map to Default, so finishing an upload
 	/// plays view.Upload on the mirror.
 	/// </summary>
 	public static byte ConvertState(Harvester harvester) {
         if(harvester.state == Harvester.State.Mining) {
             // The cast keeps only the low byte, and ids 254 or 255 would read back as states.
             return (byte)harvester.miningPoint.id;
-        } else if (harvester.state == Harvester.State.Return){
+        } else if (harvester.state == Harvester.State.Return || harvester.state == Harvester.State.Upload){
             return LOADED_STATE;
         } else {
             return DEFAULT_STATE;

@@ -184,10 +184,16 @@ public class LaserEffect : AObject
         }
     }
 
+    void OnDestroy()
+    {
+        // The mesh was made at run time, so it goes with its owner.
+        Destroy(mesh);
+    }
+
     void OnDrawGizmosSelected()
     {
         Gizmos.color = Color.yellow;
 
-        Gizmos.DrawWireCube(position + bounds.center, bounds.extents);
+        Gizmos.DrawWireCube(position + bounds.center, bounds.size);
     }
 }

@@ -41,7 +41,7 @@ public class LaserFireAnimation : FireAnimation
         this.target = target;
 
         Vector3 hitPointOffsetA = target.pivot + firePointA.right * HIT_RIGHT_OFFET - firePointA.forward * HIT_DIRECTION_OFFET;
-        Vector3 hitPointOffsetB = target.pivot + firePointB.right * HIT_RIGHT_OFFET - firePointB.forward * HIT_DIRECTION_OFFET;
+        Vector3 hitPointOffsetB = target.pivot - firePointB.right * HIT_RIGHT_OFFET - firePointB.forward * HIT_DIRECTION_OFFET;
 
         effectsLibrary.Emit(EffectsLibrary.EffectType.Flash, hitPointOffsetA, FLASH_SIZE);
         effectsLibrary.Emit(EffectsLibrary.EffectType.Flash, hitPointOffsetB, FLASH_SIZE);
@@ -89,7 +89,7 @@ public class LaserFireAnimation : FireAnimation
             else
             {
                 Vector3 hitPointOffsetA = target.pivot + firePointA.right * HIT_RIGHT_OFFET - firePointA.forward * HIT_DIRECTION_OFFET;
-                Vector3 hitPointOffsetB = target.pivot + firePointB.right * HIT_RIGHT_OFFET - firePointB.forward * HIT_DIRECTION_OFFET;
+                Vector3 hitPointOffsetB = target.pivot - firePointB.right * HIT_RIGHT_OFFET - firePointB.forward * HIT_DIRECTION_OFFET;
 
                 laserEffect.Cast(firePointA.position, hitPointOffsetA, firePointB.position, hitPointOffsetB);
             }

@@ -36,7 +36,7 @@ public class OrdersBar : UIController {
 		public void Update (float deltaTime) {
 			if(transform.localPosition != position) {
 				// smooth is scaled by deltaTime, so the smoothing time grows with the frame time.
-				transform.localPosition = Vector3.SmoothDamp(transform.localPosition, position, ref velocity, smooth * deltaTime);
+				transform.localPosition = Vector3.SmoothDamp(transform.localPosition, position, ref velocity, smooth * deltaTime, Mathf.Infinity, deltaTime);
 			}
 		}
 	}

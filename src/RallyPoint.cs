@@ -55,7 +55,7 @@ public class RallyPoint : InteractiveElement {
     public Vector3 GetDestinationPoint (Unit unit) {
         // Spreads arriving units in a ring between the unit bound and radius, so they do not stack
         // on one point.
-        Vector2 randomPoint = Random.insideUnitCircle;
+        Vector2 randomPoint = Random.insideUnitCircle.normalized;
         Vector3 delta = new Vector3 (randomPoint.x, 0.0f, randomPoint.y) * Random.Range (unit.bound, radius);
         return Map.GetNavMeshPoint (position + delta, -3, radius);
     }

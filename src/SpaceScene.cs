@@ -72,6 +72,7 @@ public class SpaceScene : MonoBehaviour
 			if(animated) {
 				timer = animationTime;
 			}else{
+				timer = 0f;
 				mainCamera.fieldOfView = fovRange.min;
 				cameraTransfrom.position = cameraZoomPoint;
 			}

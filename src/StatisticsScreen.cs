@@ -27,6 +27,7 @@ public class StatisticsScreen : UIScreen {
 			UIFactionField field = factionsFields[i];
 			if (i < factions.Count) {
 				Faction faction = factions[i];
+				field.hidden = false;
 				field.SetTitle(faction.player?PLAYER:AI_BOT, faction.color);
 				// The order matches the field's labels: minerals, structures, units, lost.
 				field.SetValues(faction.statistics.minerals, faction.statistics.structures, faction.statistics.units, faction.statistics.lost);

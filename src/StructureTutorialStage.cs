@@ -22,6 +22,10 @@ public class StructureTutorialStage : TutorialStage
 	public override void Complete()
 	{
 		tutorial.playerController.faction.onElementAdded -= OnElementAdded;
+		// Other factories placed meanwhile must not complete the stage again.
+		foreach (Target element in tutorial.playerController.faction.elements)
+			if (element as Factory != null)
+				((Structure)element).onConstructionCompleted -= OnStructureConstructionCompleted;
 		
 		tutorial.messenger.HideMessage();
 		

@@ -116,7 +116,7 @@ public class SyncElementsManager : MonoBehaviour
 	void FixedUpdate() 
 	{
 		if(syncTick % SYNC_DYNAMIC_ELEMENTS_DELAY == 0)
-		if(harvesters.Count + units.Count > 0)
+		if(harvesters.Count + units.Count + turrets.Count > 0)
 		{
 			NetworkWriter writer = new NetworkWriter();
 			writer.Write((byte)CHECK_SYNC_MESSAGE);
@@ -395,7 +395,7 @@ public class SyncElementsManager : MonoBehaviour
 			Vector3 position = ReadCompressedVector(networkReader);
 			Vector3 velocity = ReadCompressedVector(networkReader);
 			byte state = networkReader.ReadByte();
-			if(opponentNetworkIds.ContainsKey(id))
+			if(opponentNetworkIds.ContainsKey(id) && opponentNetworkIds[id] is HarvesterAvatar)
 			{
 				HarvesterAvatar harvester = (HarvesterAvatar)opponentNetworkIds[id];
 				harvester.SyncPosition(position, velocity, timeDelay);
@@ -410,7 +410,7 @@ public class SyncElementsManager : MonoBehaviour
 			Vector3 position = ReadCompressedVector(networkReader);
 			Vector3 velocity = ReadCompressedVector(networkReader);
 			byte target = networkReader.ReadByte();
-			if(opponentNetworkIds.ContainsKey(id))
+			if(opponentNetworkIds.ContainsKey(id) && opponentNetworkIds[id] is UnitAvatar)
 			{
 				UnitAvatar unit = (UnitAvatar)opponentNetworkIds[id];
 				unit.SyncPosition(position, velocity, timeDelay);
@@ -423,7 +423,7 @@ public class SyncElementsManager : MonoBehaviour
 		{
 			byte id = networkReader.ReadByte();
 			byte target = networkReader.ReadByte();
-			if(opponentNetworkIds.ContainsKey(id))
+			if(opponentNetworkIds.ContainsKey(id) && opponentNetworkIds[id] is TurretAvatar)
 			{
 				TurretAvatar turret = (TurretAvatar)opponentNetworkIds[id];
 				turret.SetTarget(GetAvatarTargetById(target));

@@ -35,13 +35,18 @@ public class UIMoveAnimation : UIAnimation
     {
       if (rootTransform != null)
       {
+        // The positions are in the parent's space.
+        Transform parent = rootTransform.parent;
+        Vector3 start = parent != null ? parent.TransformPoint(startPosition) : startPosition;
+        Vector3 end = parent != null ? parent.TransformPoint(endPosition) : endPosition;
+
         Gizmos.color = Color.yellow;
-        Gizmos.DrawCube(rootTransform.position + startPosition, Vector3.one * 5.0f);
+        Gizmos.DrawCube(start, Vector3.one * 5.0f);
 
         Gizmos.color = Color.cyan;
-        Gizmos.DrawCube(rootTransform.position + endPosition, Vector3.one * 5.0f);
+        Gizmos.DrawCube(end, Vector3.one * 5.0f);
 
-        Gizmos.DrawLine(rootTransform.position + startPosition, rootTransform.position + endPosition);
+        Gizmos.DrawLine(start, end);
       }
     }
 

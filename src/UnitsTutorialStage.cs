@@ -44,7 +44,7 @@ public class UnitsTutorialStage : TutorialStage
 	private void UpdateDescription(int count)
 	{
 		// Singular only for exactly 1; 0 or fewer uses the plural form.
-		string unit = string.Format(count > 1 ? UNITS_FORMAT : UNIT_FORMAT, count);
+		string unit = string.Format(count != 1 ? UNITS_FORMAT : UNIT_FORMAT, count);
 		tutorial.messenger.ShowMessage(string.Format(description, unit));
 	}
 }

@@ -55,7 +55,7 @@ public class WaitingScreen : UIScreen {
 
 	public void Show(string text, bool cancelable, bool animated = true) {
 		SetMessage(text);
-		SetCancelable(cancelable);
+		SetCancelable(cancelable, animated);
 		Show();
 	}
 

@@ -5,6 +5,7 @@ namespace UnityEngine
 	{
 		public Vector3 center { get; set; }
 		public Vector3 extents { get; set; }
+		public Vector3 size { get { return extents * 2f; } }
 
 		public Bounds(Vector3 center, Vector3 size) {
 			this.center = center;
