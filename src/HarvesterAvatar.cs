@@ -7,8 +7,8 @@ public class HarvesterAvatar : Target {
 	/// The synced byte is 255 for Default, 254 for Loaded, and any other value is a crystal index
 	/// meaning Mining.
 	/// </summary>
-	private const byte DEFAULT_STATE = (byte)255;
-    private const byte LOADED_STATE = (byte)254;
+	private const byte DEFAULT_STATE = 255;
+    private const byte LOADED_STATE = 254;
 	public float rotationSpeed = 5.0f;
 	public HarvesterView view;
 	public AvatarMovement avatarMovement;
@@ -110,7 +110,7 @@ public class HarvesterAvatar : Target {
         } else {
             // The crystal index is read from the mineral point found by this faction and the
             // avatar's current position.
-            int crystalId = (int)value;
+            int crystalId = value;
             MineralPoint mineralPoint = map.GetMineralPoint(faction, position);
             miningPoint = mineralPoint.crystals[crystalId].position;
             SetState(State.Mining);

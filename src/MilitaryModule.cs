@@ -278,7 +278,7 @@ public class MilitaryModule : AIModule
 
     public override float GetEffectivity()
     {
-        return (float)faction.totalSupply / (float)faction.maxSupply;
+        return (float)faction.totalSupply / faction.maxSupply;
     }
 
     public override float GetEconomicRequirement()

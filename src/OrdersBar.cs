@@ -131,13 +131,13 @@ public class OrdersBar : UIController {
 		// The row is centred on zero. With 3 buttons and a spacing of 10, positions are -10, 0,
 		// 10; with 2 buttons, -5 and 5.
 		if((count & 1) == 1) {
-			offset = Vector3.left * ((int)((float)count * 0.5f)) * buttonsOffset;
+			offset = Vector3.left * ((int)(count * 0.5f)) * buttonsOffset;
 		} else {
-			offset = Vector3.left * ((int)((float)count * 0.5f)) * buttonsOffset + Vector3.right * buttonsOffset / 2;
+			offset = Vector3.left * ((int)(count * 0.5f)) * buttonsOffset + Vector3.right * buttonsOffset / 2;
 		}
 		for(int i = 0; i < count; i++) {
 			UIButton button = activeButtons[i];
-			buttonsSpots[button].SetPosition(offset + Vector3.right * buttonsOffset * (float)i, button != addedButton);
+			buttonsSpots[button].SetPosition(offset + Vector3.right * buttonsOffset * i, button != addedButton);
 		}
 	}
 	

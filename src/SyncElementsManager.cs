@@ -119,7 +119,7 @@ public class SyncElementsManager : MonoBehaviour
 		if(harvesters.Count + units.Count + turrets.Count > 0)
 		{
 			NetworkWriter writer = new NetworkWriter();
-			writer.Write((byte)CHECK_SYNC_MESSAGE);
+			writer.Write(CHECK_SYNC_MESSAGE);
 			writer.Write(SYNC_DYNAMIC_ELEMENTS);
 			writer.Write((byte)harvesters.Count);
 			for (int i = 0; i < harvesters.Count; i++) 
@@ -465,7 +465,7 @@ public class SyncElementsManager : MonoBehaviour
 		if(playerNetworkIds.ContainsValue(element))
 		{
 			networkElements[element.id] = null;
-			byte id = (byte)element.id;
+			byte id = element.id;
 			playerNetworkIds.Remove(id);
 			return id;
 		}
@@ -476,7 +476,7 @@ public class SyncElementsManager : MonoBehaviour
 	{
 		if(playerNetworkIds.ContainsValue(element))
 		{
-			return (byte)element.id;
+			return element.id;
 		}
 		else
 		{
@@ -496,7 +496,7 @@ public class SyncElementsManager : MonoBehaviour
 
 	byte GetUnitTargetId(Target target)
 	{
-		return (target != null)? (byte)target.id : (byte)MAX_NETWORKS_ELEMENTS;
+		return (target != null)? target.id : (byte)MAX_NETWORKS_ELEMENTS;
 	}
 
 	Target GetAvatarTargetById(byte targetId)

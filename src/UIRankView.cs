@@ -14,7 +14,7 @@ public class UIRankView : UIContainer {
 	/// the clamp holds at 4.
 	/// </summary>
 	public void SetIcon (float rating) {
-		int index = Mathf.Clamp((int)(rating * (float)iconsNames.Length), 0, iconsNames.Length - 1);
+		int index = Mathf.Clamp((int)(rating * iconsNames.Length), 0, iconsNames.Length - 1);
 		iconView.texture = Resources.Load(iconsNames[index], typeof(Texture)) as Texture;
 	}
 }

@@ -12,7 +12,7 @@ public class UIRatingBar : UIContainer {
 		// Each indicator stands for one unit of the scaled rating. With 5 indicators and 0.5, the
 		// scaled value is 2.5: two full, the third half, the rest empty. Half needs a fractional
 		// part of at least 0.5.
-		float rating = value * (float)indicators.Length;
+		float rating = value * indicators.Length;
 		for(int i = 0; i < indicators.Length; i++) {
 			int iter = i + 1;
 			if(rating >= iter) {

@@ -114,7 +114,7 @@ public class UnitConstructor : MonoBehaviour
         if (forced)
         {
             if (onStructureConstructed != null)
-                onStructureConstructed(this, (Structure)structure);
+                onStructureConstructed(this, structure);
         }
         else
         {
