@@ -58,7 +58,7 @@ public class CustomGameScreen : UIScreen
         CustomScenario.difficulty = selectedDifficulty;
         CustomScenario.mapIndex = selectedMapIndex;
 
-        ScenarioLoader.id = 0;
+        ScenarioLoader.id = ScenarioLoader.CUSTOM_GAME;
 
         var loadingScreen = UIController.Find<LoadingScreen>();
         if ( loadingScreen != null )

@@ -397,7 +397,7 @@ public class CustomScenario : Scenario
         Platform resPlatform = controlPoint.GetOptimalResourcesPlatform();
         if (resPlatform != null)
         {
-            faction.constructor.ConstructStructure(resPlatform, DEFAULT_CHASSIS, true);
+            faction.constructor.ConstructStructure(resPlatform, REFINERY_INDEX, true);
         }
 
         Transform rallyPoint = controlPoint.rallyPoint;

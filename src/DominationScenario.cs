@@ -270,7 +270,7 @@ public class DominationScenario : Scenario
         Platform resPlatform = controlPoint.GetOptimalResourcesPlatform();
         if (resPlatform != null)
         {
-            faction.constructor.ConstructStructure(resPlatform, DEFAULT_CHASSIS, true);
+            faction.constructor.ConstructStructure(resPlatform, REFINERY_INDEX, true);
         }
 
         Transform rallyPoint = controlPoint.rallyPoint;

@@ -118,7 +118,7 @@ public class DominationScreen : UIScreen
         DominationScenario.enemyResources = resources;
         DominationScenario.enemyDifficulty = targetElement.tier;
 
-        ScenarioLoader.id = 1;
+        ScenarioLoader.id = ScenarioLoader.DOMINATION_GAME;
 
         var loadingScreen = UIController.Find<LoadingScreen>();
         if (loadingScreen != null)

@@ -198,7 +198,7 @@ public class MultiplayerScreen : UIScreen {
 			waitingScreen.SetCancelable(false, true);
 			// The scenario id and the chosen faction are set before the match object is created,
 			// so the match starts with them.
-			ScenarioLoader.id = 2;
+			ScenarioLoader.id = ScenarioLoader.MULTIPLAYER_GAME;
 			Player.faction = selectedFaction;
 			multiplayerMatch = multiplayerMatchPrefab.Instantiate();
 			multiplayerMatch.onMatchCancelled += OnMatchCancelled;
