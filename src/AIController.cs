@@ -162,10 +162,9 @@ public class AIController : AObject {
 	private void FixedUpdate() {
 		if ((timer -= Time.deltaTime) <= 0) {
 			if (activeModules.Count > 0) {
-				var index = moduleIndex;
 				// A module keeps its turn until UpdateModule returns true, so one module can take
 				// several action slots in a row.
-				if (activeModules[index].UpdateModule()) 
+				if (activeModules[moduleIndex].UpdateModule()) 
 					moduleIndex = (moduleIndex + 1) % activeModules.Count;
 			}
 			// Adding to the timer instead of resetting it keeps the average rate steady when a

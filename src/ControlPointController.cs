@@ -211,16 +211,14 @@ public class ControlPointController : AObject
     Faction FindResistance(Faction target)
     {
         Faction value = null;
-        var friendlyFactions = target.enemies;
-        if (friendlyFactions != null)
+        var enemies = target.enemies;
+        if (enemies != null)
         {
-            int[] counts = new int[friendlyFactions.Count];
+            int[] counts = new int[enemies.Count];
 
-            for (int i = 0; i < friendlyFactions.Count; i++)
+            for (int i = 0; i < enemies.Count; i++)
             {
-                var friendlyFaction = friendlyFactions[i];
-
-                counts[i] = controlPoint.GetTargetCounts(friendlyFaction);
+                counts[i] = controlPoint.GetTargetCounts(enemies[i]);
             }
 
             int maxCount = 0;
@@ -229,7 +227,7 @@ public class ControlPointController : AObject
                 if (counts[i] > maxCount)
                 {
                     maxCount = counts[i];
-                    value = friendlyFactions[i];
+                    value = enemies[i];
                 }
             }
         }
@@ -250,9 +248,7 @@ public class ControlPointController : AObject
 
             for (int i = 0; i < enemies.Count; i++)
             {
-                var enemy = enemies[i];
-
-                counts[i] = controlPoint.GetTargetCounts(enemy);
+                counts[i] = controlPoint.GetTargetCounts(enemies[i]);
             }
 
             int maxCount = target != null ? controlPoint.GetTargetCounts(target) : 0;

@@ -85,8 +85,7 @@ public class DemoScenario : MonoBehaviour
 
     void InitCamera(Vector3 point)
     {
-        var playerController = PlayerContoller.Find();
-        playerController.dynamicCamera.MoveTo(point, false);
+        PlayerContoller.Find().dynamicCamera.MoveTo(point, false);
     }
 
     void InitHUD(Faction playerFaction)

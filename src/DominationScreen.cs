@@ -406,8 +406,7 @@ public class DominationScreen : UIScreen
                 }
                 else
                 {
-                    var forcesCount = MAX_FORCES - targetElement.tier;
-                    infoBar.forceBar.SetArea(playerStartElement.position - targetElement.position, forcesCount, factionID);
+                    infoBar.forceBar.SetArea(playerStartElement.position - targetElement.position, MAX_FORCES - targetElement.tier, factionID);
                 }
             }
         }

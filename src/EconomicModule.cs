@@ -124,8 +124,7 @@ public class EconomicModule : AIModule
         int count = 0;
         for (int i = 0; i < controlPoint.platforms.Length; i++)
         {
-            Platform platform = controlPoint.platforms[i];
-            if (platform.structure as Refinery != null)
+            if (controlPoint.platforms[i].structure as Refinery != null)
                 count++;
         }
 

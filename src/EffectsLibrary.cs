@@ -59,9 +59,7 @@ public class EffectsLibrary : MonoBehaviour
 
     public void Emit(int index, Vector3 position, Vector3 velocity, float size, float lifeTime, Color color)
     {
-        ParticleSystem particleSystem = particleSystems[index];
-
-        Emit(particleSystem, position, velocity, size, lifeTime, color, DEFAULT_COUNT);
+        Emit(particleSystems[index], position, velocity, size, lifeTime, color, DEFAULT_COUNT);
     }
 
     public void Emit(EffectType effect, Vector3 position, Vector3 velocity, float size, float lifeTime, Color color)

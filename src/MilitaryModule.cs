@@ -254,8 +254,7 @@ public class MilitaryModule : AIModule
         int platformIndex = 0;
         int weaponIndex = 0;
 
-        List<Target> targets = controller.targets;
-        if (targets.Count > 0)
+        if (controller.targets.Count > 0)
         {
             platformIndex = data.GetMostEffectivePlatform(controller.targets, similarityPlatformArray, activePlatformMask);
             weaponIndex = data.GetMostEffectiveWeapon(controller.targets, similarityWeaponArray, activeWeaponMask);

@@ -232,9 +232,7 @@ public class MultiplayerScenario : Scenario
         // An offset from 1 to length-1 means the opponent's prefab is never the player's own. For
         // example, with 4 prefabs and faction 2, the offset 1..3 gives 3, 0 or 1.
         int id = (Player.faction + Random.Range(1, factionPrefabs.Length)) % factionPrefabs.Length;
-        Faction faction = factionPrefabs[id].Instantiate();
-
-        return faction;
+        return factionPrefabs[id].Instantiate();
     }
 
     public void Finish(int winnerId)

@@ -64,8 +64,7 @@ public class Sprite : AObject
 	{
 		if(mesh == null) {
 			mesh = GenerateMesh(Vector3.zero, size, frame, frames.cols, frames.rows, color);
-			MeshFilter mf = GetComponent<MeshFilter>();
-			mf.mesh = mesh;
+			GetComponent<MeshFilter>().mesh = mesh;
 		}
 	}
 
@@ -92,8 +91,7 @@ public class Sprite : AObject
 		if(mesh == null) {
 			frame = value;
 			mesh = GenerateMesh(Vector3.zero, size, frame, frames.cols, frames.rows, color);
-			MeshFilter mf = GetComponent<MeshFilter>();
-			mf.mesh = mesh;
+			GetComponent<MeshFilter>().mesh = mesh;
 		}else
 		if(frame != value) {
 			frame = value;
@@ -106,8 +104,7 @@ public class Sprite : AObject
 		size = value;
 		if(mesh == null) {
 			mesh = GenerateMesh(Vector3.zero, size, frame, frames.cols, frames.rows, color);
-			MeshFilter mf = GetComponent<MeshFilter>();
-			mf.mesh = mesh;
+			GetComponent<MeshFilter>().mesh = mesh;
 		}else{
 			mesh.vertices = GetVertices(Vector3.zero, size);
 		}
@@ -123,8 +120,7 @@ public class Sprite : AObject
 		color = value;
 		if(mesh == null) {
 			mesh = GenerateMesh(Vector3.zero, size, frame, frames.cols, frames.rows, color);
-			MeshFilter mf = GetComponent<MeshFilter>();
-			mf.mesh = mesh;
+			GetComponent<MeshFilter>().mesh = mesh;
 		}else{
 			mesh.colors = GetColors(color);
 		}

@@ -559,8 +559,7 @@ public class TacticalModule : AIModule
         {
             for (int i = 0; i < path.points.Count; i++)
             {
-                KeyPoint point = path.points[i];
-                BattleZone zone = zonesMap[point];
+                BattleZone zone = zonesMap[path.points[i]];
                 if (zone.marker != BattleZone.Marker.Enemies)
                 {
                     if (lastDangerZone == null || Utils.IsRangeHigh(lastDangerZone.position, zone.position, squad.vision))
@@ -589,8 +588,7 @@ public class TacticalModule : AIModule
         {
             for (int i = 0; i < path.points.Count; i++)
             {
-                KeyPoint point = path.points[i];
-                BattleZone zone = zonesMap[point];
+                BattleZone zone = zonesMap[path.points[i]];
                 if (zone.marker != BattleZone.Marker.Enemies)
                 {
                     return zone;
@@ -622,8 +620,7 @@ public class TacticalModule : AIModule
                 }
                 for (int j = 0; j < path.points.Count; j++)
                 {
-                    KeyPoint point = path.points[j];
-                    if (zonesMap[point].marker == BattleZone.Marker.Enemies)
+                    if (zonesMap[path.points[j]].marker == BattleZone.Marker.Enemies)
                     {
                         dangerCount++;
                     }

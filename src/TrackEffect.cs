@@ -48,8 +48,7 @@ public class TrackEffect : AObject
     {
         for (int index = 0; index < points.Length; index++)
         {
-            Vector3 point = goTransform.TransformPoint(points[index]);
-            EmitEffect(point);
+            EmitEffect(goTransform.TransformPoint(points[index]));
         }
     }
 

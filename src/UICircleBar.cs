@@ -64,8 +64,7 @@ public class UICircleBar : AObject
             mesh = GenerateMesh(radius, width, segments, firstColor);
             colors = mesh.colors;
 
-            var mf = GetComponent<MeshFilter>();
-            mf.mesh = mesh;
+            GetComponent<MeshFilter>().mesh = mesh;
         }
     }
 
@@ -101,8 +100,7 @@ public class UICircleBar : AObject
         // This local mesh hides the field, so the cached mesh and colors used by SetProgress stay
         // as they were.
         var mesh = GenerateMesh( radius, width, segments, Color.white );
-        var mf = GetComponent<MeshFilter>();
-        mf.mesh = mesh;
+        GetComponent<MeshFilter>().mesh = mesh;
     }
 
     //--------------------------------------------------------------------------------
