@@ -38,9 +38,9 @@ public class AIController : AObject {
 	private int phaseIndex;
 
 	public AIController Instantiate() {
-		var o = Instantiate<AIController>(this);
-		o.name = this.name;
-		return o;
+		var controller = Instantiate<AIController>(this);
+		controller.name = this.name;
+		return controller;
 	}
 
 	private void Start() {
@@ -347,10 +347,10 @@ public class AIController : AObject {
 	/// in GetOptimalConstructionPoint.
 	/// </summary>
 	public float GetBattleSituation(Vector3 point, float range) {
-		var list = GetTargets(point, range);
+		var targetsInRange = GetTargets(point, range);
 
-		if (list.Count > 0)
-			return tacticModule.GetBattleSituation(list, point, range);
+		if (targetsInRange.Count > 0)
+			return tacticModule.GetBattleSituation(targetsInRange, point, range);
 		else
 			return 1;
 	}
@@ -359,29 +359,29 @@ public class AIController : AObject {
 		ControlPoint result = null;
 		// Points with free platforms are ranked by battle situation first. Ties go to fewer
 		// resource spots minus free platforms, then to a lower platform ratio.
-		var bestSituationPoint = float.NegativeInfinity;
-		var platformCoefficient = float.PositiveInfinity;
-		int resourceSpotCoefficient = int.MaxValue;
+		var bestSituation = float.NegativeInfinity;
+		var bestPlatformsCoefficient = float.PositiveInfinity;
+		int bestSpotsCoefficient = int.MaxValue;
 
 		for (int i = 0; i < controlPoints.Count; i++) {
 			var controlPoint = controlPoints[i];
 			var freePlatforms = controlPoint.GetFreePlatformsCount();
 			if (freePlatforms > 0) {
 				var situation = GetBattleSituation(controlPoint.position, controlPoint.vistionRange);
-				if (situation > bestSituationPoint) {
-					bestSituationPoint = situation;
+				if (situation > bestSituation) {
+					bestSituation = situation;
 					result = controlPoint;
 
-					resourceSpotCoefficient = economicModule.GetResourcesSpots(controlPoint) - freePlatforms;
-					platformCoefficient = GetPlatformsRatio(freePlatforms, controlPoint.platforms.Length);
-				} else if (situation == bestSituationPoint) {
+					bestSpotsCoefficient = economicModule.GetResourcesSpots(controlPoint) - freePlatforms;
+					bestPlatformsCoefficient = GetPlatformsRatio(freePlatforms, controlPoint.platforms.Length);
+				} else if (situation == bestSituation) {
 
 					int spotsCoefficient = economicModule.GetResourcesSpots(controlPoint) - freePlatforms;
-					if (spotsCoefficient < 0 || spotsCoefficient <= resourceSpotCoefficient) {
+					if (spotsCoefficient < 0 || spotsCoefficient <= bestSpotsCoefficient) {
 						var platformsCoefficient = GetPlatformsRatio(freePlatforms, controlPoint.platforms.Length);
-						if (spotsCoefficient < resourceSpotCoefficient || platformsCoefficient < platformCoefficient) {
-							resourceSpotCoefficient = spotsCoefficient;
-							platformCoefficient = platformsCoefficient;
+						if (spotsCoefficient < bestSpotsCoefficient || platformsCoefficient < bestPlatformsCoefficient) {
+							bestSpotsCoefficient = spotsCoefficient;
+							bestPlatformsCoefficient = platformsCoefficient;
 							result = controlPoint;
 						}
 					}
@@ -391,12 +391,12 @@ public class AIController : AObject {
 
 		// A point with a non-positive situation is only returned when our elements nearby at least
 		// match the known enemies.
-		if (bestSituationPoint > 0)
+		if (bestSituation > 0)
 			return result;
 		else if (result != null) {
-			int unitsNearby = GetElementsCount(result.position, result.vistionRange);
+			int elementsNearby = GetElementsCount(result.position, result.vistionRange);
 			int enemiesNearby = GetTargetsCount(result.position, result.vistionRange);
-			if (unitsNearby >= enemiesNearby)
+			if (elementsNearby >= enemiesNearby)
 				return result;
 		}
 

@@ -84,8 +84,8 @@ public class AISquad : AObject
 
     public static AISquad Instantiate(int id)
     {
-        GameObject proto = new GameObject(string.Format("Squad[{0}]", id));
-        return proto.AddComponent<AISquad>();
+        GameObject squadObject = new GameObject(string.Format("Squad[{0}]", id));
+        return squadObject.AddComponent<AISquad>();
     }
 
     public void Init(TacticalModule module, int maxUnitsCount, Target.Type type = Target.Type.Ground)
@@ -227,13 +227,13 @@ public class AISquad : AObject
     private Vector3 GetSquadLocation()
     {
         Vector3 location = this.position;
-        float minValue = float.PositiveInfinity;
+        float minSqrDistance = float.PositiveInfinity;
         for (int i = 0; i < units.Count; i++)
         {
-            float value = (units[i].position - this.position).sqrMagnitude;
-            if (value < minValue)
+            float sqrDistance = (units[i].position - this.position).sqrMagnitude;
+            if (sqrDistance < minSqrDistance)
             {
-                minValue = value;
+                minSqrDistance = sqrDistance;
                 location = units[i].position;
             }
         }
@@ -242,21 +242,21 @@ public class AISquad : AObject
 
     private Vector3 GetOptimalAttackPoint(Unit unit, Target target, List<Target> targets)
     {
-        Vector3 safePos = unit.position;
+        Vector3 attackPoint = unit.position;
         // Steps back to the edge of weapon range beyond the target's bound, unless that spot
         // overlaps a squadmate, which includes the unit itself when it stands there.
         float range = unit.weapon.range - target.bound;
-        if (Utils.IsRangeLow(safePos, target.position, range))
+        if (Utils.IsRangeLow(attackPoint, target.position, range))
         {
-            safePos = target.position + (safePos - target.position).normalized * range;
+            attackPoint = target.position + (attackPoint - target.position).normalized * range;
             for (int i = 0; i < units.Count; i++)
             {
                 Unit other = units[i];
-                if (Utils.IsRangeLow(safePos, other.position, other.bound))
+                if (Utils.IsRangeLow(attackPoint, other.position, other.bound))
                     return unit.position;
             }
         }
-        return safePos;
+        return attackPoint;
     }
 
     /// <summary>
@@ -266,7 +266,7 @@ public class AISquad : AObject
     private Vector3 GetOprimalSafePoint(Unit unit, List<Target> targets)
     {
         Vector3 safePos = unit.position;
-        Vector3 firstVectorSum = Vector3.zero;
+        Vector3 fleeDirection = Vector3.zero;
         float longestAttackRange = 0f;
         for (int i = 0; i < targets.Count; i++)
         {
@@ -275,7 +275,7 @@ public class AISquad : AObject
             {
                 if (target.groundDPS > 0f && Utils.IsRangeLow(unit.position, target.position, target.attackRange))
                 {
-                    firstVectorSum += unit.position - target.position;
+                    fleeDirection += unit.position - target.position;
                     if (target.attackRange > longestAttackRange)
                         longestAttackRange = target.attackRange;
                 }
@@ -284,17 +284,17 @@ public class AISquad : AObject
             {
                 if (target.airDPS > 0f && Utils.IsRangeLow(unit.position, target.position, target.attackRange))
                 {
-                    firstVectorSum += unit.position - target.position;
+                    fleeDirection += unit.position - target.position;
                     if (target.attackRange > longestAttackRange)
                         longestAttackRange = target.attackRange;
                 }
             }
         }
 
-        if (firstVectorSum == Vector3.zero)
+        if (fleeDirection == Vector3.zero)
             return safePos;
         else
-            return safePos + firstVectorSum.normalized * longestAttackRange;
+            return safePos + fleeDirection.normalized * longestAttackRange;
     }
 
     private void UpdateInfos()

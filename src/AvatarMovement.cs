@@ -118,10 +118,10 @@ public class AvatarMovement : Movement
 			}
 			else
 			{
-				var localPosition = Vector3.Lerp(startJumpPoint, endJumpPoint, jumpProgress);
+				var jumpPosition = Vector3.Lerp(startJumpPoint, endJumpPoint, jumpProgress);
 
 				// rotation
-				var localVelocity = localPosition - position;
+				var localVelocity = jumpPosition - position;
 				localVelocity.y = 0;
 				if (localVelocity != Vector3.zero)
 					rotation = Quaternion.LookRotation(
@@ -130,7 +130,7 @@ public class AvatarMovement : Movement
 
 				// position
 				var offset = Mathf.Abs(jumpHeight)*jumpingAnimationCurve.Evaluate(jumpHeight > 0 ? jumpProgress : 1.0f - jumpProgress);
-				agentTransform.position = localPosition + jumpingVector*offset;
+				agentTransform.position = jumpPosition + jumpingVector*offset;
 			}
 
 			position = Vector3.Lerp(position, agentTransform.position, deltaTime*MOVEMENT_SMOOTH);

@@ -104,7 +104,7 @@ public class BuildingScreen : UIScreen
             UpdateInfromation();
     }
     //-------------------------------------------------------------------------------------------------
-    private void OnElementRemoved( Faction Faction, Target element )
+    private void OnElementRemoved( Faction faction, Target element )
     {
         // Only structure removals can change requirements, so other removed elements are ignored.
         if ( show && element as Structure != null )

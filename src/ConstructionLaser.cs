@@ -68,17 +68,17 @@ public class ConstructionLaser : AObject {
 		vertices = new Vector3[4 * raysCount];
 		int[] triangles = new int[6 * raysCount];
         for(int i = 0; i < raysCount; i++) {
-			int ind1 = i * 6;
-			int ind2 = i * 4;
+			int triangleIndex = i * 6;
+			int vertexIndex = i * 4;
 			// Vertices 0 and 1 lie at the start point and 2 and 3 at the end point, so the quad is
 			// split into triangles (0,2,1) and (2,3,1).
-			triangles[ind1] = ind2;  
-			triangles[ind1 + 1] = ind2 + 2;  
-			triangles[ind1 + 2] = ind2 + 1;
+			triangles[triangleIndex] = vertexIndex;  
+			triangles[triangleIndex + 1] = vertexIndex + 2;  
+			triangles[triangleIndex + 2] = vertexIndex + 1;
 			
-			triangles[ind1 + 3] = ind2 + 2; 
-			triangles[ind1 + 4] = ind2 + 3; 
-			triangles[ind1 + 5] = ind2 + 1;
+			triangles[triangleIndex + 3] = vertexIndex + 2; 
+			triangles[triangleIndex + 4] = vertexIndex + 3; 
+			triangles[triangleIndex + 5] = vertexIndex + 1;
         }
 		
 		Vector2[] uvs = new Vector2[4 * raysCount];
@@ -114,11 +114,11 @@ public class ConstructionLaser : AObject {
 		rays = new LaserRay[raysCount];
 	    for(int i = 0; i < raysCount; i++) {
 			int[] indexes = new int[4];
-            int ind2 = i * 4;
-			indexes[0] = ind2;
-			indexes[1] = ind2 + 1;
-			indexes[2] = ind2 + 2;
-			indexes[3] = ind2 + 3;
+            int vertexIndex = i * 4;
+			indexes[0] = vertexIndex;
+			indexes[1] = vertexIndex + 1;
+			indexes[2] = vertexIndex + 2;
+			indexes[3] = vertexIndex + 3;
 
 			rays[i] = new LaserRay(indexes, goTransform, normal, width);
 		}

@@ -207,7 +207,7 @@ public class ControlPoint : AObject, FogDispeller
     {
         if (mineralPoint != null)
         {
-            Platform opPlatform = null;
+            Platform optimalPlatform = null;
             Vector3 direction = position - mineralPoint.position;
             float shortedRange = Mathf.Infinity;
             for (int i = 0; i < platforms.Length; i++)
@@ -220,13 +220,13 @@ public class ControlPoint : AObject, FogDispeller
 
                     if (range < shortedRange && Vector3.Dot(direction, platform.position - position) > -0.1f)
                     {
-                        opPlatform = platform;
+                        optimalPlatform = platform;
                         shortedRange = range;
                     }
                 }
             }
 
-            return opPlatform != null ? opPlatform : GetClosestFreePlatform(position);
+            return optimalPlatform != null ? optimalPlatform : GetClosestFreePlatform(position);
         }
         else
         {
@@ -312,26 +312,26 @@ public class ControlPoint : AObject, FogDispeller
 
     public int GetFreePlatformsCount()
     {
-        int i = 0;
+        int count = 0;
 
         for (int j = 0; j < platforms.Length; j++)
         {
-            if (platforms[j].structure == null)i++;
+            if (platforms[j].structure == null)count++;
         }
 
-        return i;
+        return count;
     }
 
     public int GetStructuresCount()
     {
-        int i = 0;
+        int count = 0;
 
         for (int j = 0; j < platforms.Length; j++)
         {
-            if (platforms[j].structure != null) i++;
+            if (platforms[j].structure != null) count++;
         }
 
-        return i;
+        return count;
     }
 
     /// <summary>

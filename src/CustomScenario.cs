@@ -167,9 +167,9 @@ public class CustomScenario : Scenario
                 else
                 {
                     int structCount = 0;
-                    for (int ii = 0; ii < factionsPoints[enemy].Count; ii++)
+                    for (int pointIndex = 0; pointIndex < factionsPoints[enemy].Count; pointIndex++)
                     {
-                        structCount += factionsPoints[enemy][ii].GetStructuresCount();
+                        structCount += factionsPoints[enemy][pointIndex].GetStructuresCount();
                     }
 
                     if (structCount == 0)

@@ -104,7 +104,7 @@ public class DominationGameData : MonoBehaviour
         // Tiers past the last set are clamped to the last set.
         List<Map> mapsPool = GetMapsPool(Mathf.Min(tier, mapsSets.Length - 1), players);
         Dictionary<string, int> mapWeights = GetPlayedMapsData(id, mapsPool);
-        List<Map> mapsWeight = new List<Map>();
+        List<Map> leastPlayedMaps = new List<Map>();
         // Stays int.MaxValue only when the pool is empty, and then no map matches below.
         int minimalWeight = int.MaxValue;
 
@@ -122,13 +122,13 @@ public class DominationGameData : MonoBehaviour
             // Each pool map has a key because the weights were built from this same pool.
             if (mapWeights[map.name] == minimalWeight)
             {
-                mapsWeight.Add(map);
+                leastPlayedMaps.Add(map);
             }
         }
 
-        if (mapsWeight.Count > 0)
+        if (leastPlayedMaps.Count > 0)
         {
-            Map map = mapsWeight[UnityEngine.Random.Range(0, mapsWeight.Count)];
+            Map map = leastPlayedMaps[UnityEngine.Random.Range(0, leastPlayedMaps.Count)];
             AddInitedMap(id, map.name);
 
             return map;
@@ -222,10 +222,10 @@ public class DominationGameData : MonoBehaviour
             string[] mapsMemory = PlayerPrefsX.GetStringArray(key);
             for (int index = 0; index < mapsMemory.Length; index++)
             {
-                string map = mapsMemory[index];
-                if (mapWeights.ContainsKey(map))
+                string mapName = mapsMemory[index];
+                if (mapWeights.ContainsKey(mapName))
                 {
-                    mapWeights[map]++;
+                    mapWeights[mapName]++;
                 }
             }
         }

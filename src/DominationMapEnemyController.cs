@@ -15,8 +15,8 @@ public class DominationMapEnemyController : MonoBehaviour
     {
         // The stored session stops the same enemy expanding twice if the screen is shown again in
         // one session.
-        var prefs = string.Format(SESSION_FORMAT, DominationScenario.id, enemyId);
-        var enemySession = PlayerPrefs.GetInt(prefs, 0);
+        var sessionKey = string.Format(SESSION_FORMAT, DominationScenario.id, enemyId);
+        var enemySession = PlayerPrefs.GetInt(sessionKey, 0);
 
         if (DominationScenario.session > enemySession)
         {
@@ -41,7 +41,7 @@ public class DominationMapEnemyController : MonoBehaviour
                 }
             }
             // Recorded even when no territory was free, so the turn is used up.
-            PlayerPrefs.SetInt(prefs, DominationScenario.session);           
+            PlayerPrefs.SetInt(sessionKey, DominationScenario.session);           
         }
     }
 }

@@ -219,9 +219,9 @@ public class DominationScreen : UIScreen
         while (sourceResourcesSets.Count > 0)
         {
             // Picks sets at random without repeats, giving a random order.
-            var element = sourceResourcesSets[UnityEngine.Random.Range(0, sourceResourcesSets.Count)];
-            resourceSets.Add(element);
-            sourceResourcesSets.Remove(element);
+            var resourcesSet = sourceResourcesSets[UnityEngine.Random.Range(0, sourceResourcesSets.Count)];
+            resourceSets.Add(resourcesSet);
+            sourceResourcesSets.Remove(resourcesSet);
         }
 
         for (int i = 0; i < dominationMap.areas.Count; i++)
@@ -396,10 +396,10 @@ public class DominationScreen : UIScreen
                         var faction = data.factions[factionId];
                         if (faction != playerFaction && faction != targetElement.faction)
                         {
-                            var area = dominationMap.startLocations[factionId].position;
+                            var startPosition = dominationMap.startLocations[factionId].position;
                             // The six segments are shared among the factions; e.g. 3 enemies give
                             // 2 each.
-                            infoBar.forceBar.SetArea(area - targetElement.position, MAX_FORCES_AREAS / enemies.Count, factionId);
+                            infoBar.forceBar.SetArea(startPosition - targetElement.position, MAX_FORCES_AREAS / enemies.Count, factionId);
                         }
                     }
                     infoBar.forceBar.SetArea(playerStartElement.position - targetElement.position, Mathf.Min(MAX_FORCES - targetElement.tier, MAX_FORCES_AREAS / (enemies.Count + 1)), factionID);
@@ -485,22 +485,22 @@ public class DominationScreen : UIScreen
     /// </summary>
     private DominationMapElement GetClosestElement(List<DominationMapElement> elements, Vector3 point, Faction faction = null)
     {
-        DominationMapElement targetElement = null;
-        float distance = float.PositiveInfinity;
+        DominationMapElement closestElement = null;
+        float minSqrDistance = float.PositiveInfinity;
 
         for (int i = 0; i < elements.Count; i++)
         {
             if (faction == null || elements[i].faction == faction)
             {
                 var dir = elements[i].position - point;
-                if (dir.sqrMagnitude < distance)
+                if (dir.sqrMagnitude < minSqrDistance)
                 {
-                    distance = dir.sqrMagnitude;
-                    targetElement = elements[i];
+                    minSqrDistance = dir.sqrMagnitude;
+                    closestElement = elements[i];
                 }
             }
         }
-        return targetElement;
+        return closestElement;
     }
 
     /// <summary>

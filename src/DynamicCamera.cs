@@ -131,8 +131,8 @@ public class DynamicCamera : AObject
                     // beyond Evaluate(0).
                     for (int i = 1; i < targets.Count; i++)
                     {
-                        float d = Vector3.Distance(targets[i].position, targetPoint);
-                        targetPoint = Vector3.Lerp(targetPoint, targets[i].position, gluingCurve.Evaluate(1f - Mathf.Clamp01(d / gluingRange)));
+                        float distance = Vector3.Distance(targets[i].position, targetPoint);
+                        targetPoint = Vector3.Lerp(targetPoint, targets[i].position, gluingCurve.Evaluate(1f - Mathf.Clamp01(distance / gluingRange)));
                     }
 
                     // Keeps the rig's height so only horizontal position is tracked.
@@ -180,13 +180,13 @@ public class DynamicCamera : AObject
     /// </summary>
     private void SetPosition(Vector3 point)
     {
-        Vector3 v = point - position;
+        Vector3 displacement = point - position;
 
         position = point;
 
         if (onPositionUpdated != null)
         {
-            onPositionUpdated.Invoke(this, v);
+            onPositionUpdated.Invoke(this, displacement);
         }
     }
 
@@ -285,12 +285,12 @@ public class DynamicCamera : AObject
             {
                 // Negated so the world follows the finger: dragging right moves the camera left.
                 Vector3 direction = -(goTransform.right * delta.x + goTransform.forward * delta.y);
-                Vector3 vector = direction * scaleRatio;
+                Vector3 offset = direction * scaleRatio;
 
                 // Remembers a fraction of this drag step as the inertia velocity used after
                 // release.
-                acceleration = vector * accelerationRate;
-                SetPosition(CheckPosition(position + vector));
+                acceleration = offset * accelerationRate;
+                SetPosition(CheckPosition(position + offset));
             }
         }
     }

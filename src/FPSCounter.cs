@@ -5,7 +5,7 @@ public class FPSCounter : MonoBehaviour
   public UIText textLabel;
 
   private int framesCount;
-  private float fps, timer;
+  private float fpsSum, timer;
 
   private void Start()
   {
@@ -19,16 +19,16 @@ public class FPSCounter : MonoBehaviour
     if (timer >= 1.0f)
     {
       // Mean of per-frame rates over about one second, e.g. frames at 60, 50 and 40 give 50.
-      textLabel.text = string.Format("FPS : {0}", Mathf.RoundToInt(fps / framesCount));
+      textLabel.text = string.Format("FPS : {0}", Mathf.RoundToInt(fpsSum / framesCount));
 
       timer -= (1.0f - deltaTime);
       // The current frame starts the next window, so the count restarts at 1.
-      fps = 1.0f / Time.unscaledDeltaTime;
+      fpsSum = 1.0f / Time.unscaledDeltaTime;
       framesCount = 1;
     }
     else
     {
-      fps += 1.0f / deltaTime;
+      fpsSum += 1.0f / deltaTime;
       timer += deltaTime;
       framesCount++;
     }

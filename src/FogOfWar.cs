@@ -398,12 +398,12 @@ public class FogOfWar : AObject
 		Vector3 position = point - offsetPoint;
 		// A square of half-side round(radius/definition) cells, clipped to the grid. Example:
 		// radius 10 at definition 1 gives 21 x 21.
-		int iterator = Mathf.RoundToInt(radius / fogMapDefinition);
+		int halfSide = Mathf.RoundToInt(radius / fogMapDefinition);
 
-		int x = Mathf.RoundToInt(position.x / fogMapDefinition) - iterator;
-		int y = Mathf.RoundToInt(position.z / fogMapDefinition) - iterator;
+		int x = Mathf.RoundToInt(position.x / fogMapDefinition) - halfSide;
+		int y = Mathf.RoundToInt(position.z / fogMapDefinition) - halfSide;
 
-		int width = 2*iterator + 1;
+		int width = 2*halfSide + 1;
 		int height = width;
 
 

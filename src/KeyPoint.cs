@@ -87,8 +87,8 @@ public class KeyPoint : AObject
     /// </summary>
     private KeyPath FindPath(KeyPoint finalPoint, Target.Type pathType = Target.Type.Air)
     {
-        List<KeyPoint> originList = new List<KeyPoint>();
-        List<KeyPoint> destinyList = new List<KeyPoint>();
+        List<KeyPoint> openList = new List<KeyPoint>();
+        List<KeyPoint> closedList = new List<KeyPoint>();
 
         Dictionary<KeyPoint, float> cost = new Dictionary<KeyPoint, float>();
         Dictionary<KeyPoint, KeyPoint> parent = new Dictionary<KeyPoint, KeyPoint>();
@@ -96,24 +96,24 @@ public class KeyPoint : AObject
         cost.Add(this, 0);
         parent.Add(this, null);
 
-        originList.Add(this);
+        openList.Add(this);
 
         KeyPoint lowerCostPoint = null;
 
-        while (originList.Count > 0)
+        while (openList.Count > 0)
         {
 
-            float value = Mathf.Infinity;
+            float lowestCost = Mathf.Infinity;
 
             // Linear scan for the cheapest open point, so each step costs O(open points).
-            for (int i = 0; i < originList.Count; i++)
+            for (int i = 0; i < openList.Count; i++)
             {
-                KeyPoint keyPoint = originList[i];
+                KeyPoint keyPoint = openList[i];
                 float cost_g = cost[keyPoint];
 
-                if (cost_g < value)
+                if (cost_g < lowestCost)
                 {
-                    value = cost_g;
+                    lowestCost = cost_g;
                     lowerCostPoint = keyPoint;
                 }
             }
@@ -135,8 +135,8 @@ public class KeyPoint : AObject
                 return keyPath;
             }
 
-            destinyList.Add(lowerCostPoint);
-            originList.Remove(lowerCostPoint);
+            closedList.Add(lowerCostPoint);
+            openList.Remove(lowerCostPoint);
 
             foreach (var connectedPoint in lowerCostPoint.connections)
             {
@@ -146,11 +146,11 @@ public class KeyPoint : AObject
                     // Ground points.
                     if (connectedPoint.type == Target.Type.Ground || pathType == Target.Type.Air)
                     {
-                        if (!destinyList.Contains(connectedPoint))
+                        if (!closedList.Contains(connectedPoint))
                         {
                             var distToConnectedPoint = cost[lowerCostPoint] + Vector3.Distance(connectedPoint.position, lowerCostPoint.position);
 
-                            if (originList.Contains(connectedPoint))
+                            if (openList.Contains(connectedPoint))
                             {
                                 if (distToConnectedPoint < cost[connectedPoint])
                                 {
@@ -162,7 +162,7 @@ public class KeyPoint : AObject
                             {
                                 cost.Add(connectedPoint, distToConnectedPoint);
                                 parent.Add(connectedPoint, lowerCostPoint);
-                                originList.Add(connectedPoint);
+                                openList.Add(connectedPoint);
                             }
                         }
                     }

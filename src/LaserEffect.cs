@@ -49,11 +49,11 @@ public class LaserEffect : AObject
 
         // Private
 
-        private Vector3 CalculateVertex(Vector3 location, Vector3 direction, float height, Vector3 normal)
+        private Vector3 CalculateVertex(Vector3 location, Vector3 direction, float offset, Vector3 normal)
         {
             // The side direction is perpendicular to both the beam and the fixed normal; if they
             // are parallel the cross product is zero and the quad has no width.
-            return location + Vector3.Cross(normal, direction).normalized * height / 2.0f;
+            return location + Vector3.Cross(normal, direction).normalized * offset / 2.0f;
         }
     }
 

@@ -159,12 +159,12 @@ public class LegsPlatfromAnimation : UnitComponentAnimation {
 	}
 
 	void SetLegsAnimation( float progress ) {
-		var value = animationCurve.Evaluate( progress );
+		var leftLegValue = animationCurve.Evaluate( progress );
 		// The right leg reads the curve backwards, so it mirrors the left leg.
-		var value2 = animationCurve.Evaluate( 1f - progress );
+		var rightLegValue = animationCurve.Evaluate( 1f - progress );
 
-		leftLegTransform.localRotation = Quaternion.Lerp( legAnimationRotationA, legAnimationRotationB, value );
-		rightLegTransform.localRotation = Quaternion.Lerp( legAnimationRotationA, legAnimationRotationB, value2 );
+		leftLegTransform.localRotation = Quaternion.Lerp( legAnimationRotationA, legAnimationRotationB, leftLegValue );
+		rightLegTransform.localRotation = Quaternion.Lerp( legAnimationRotationA, legAnimationRotationB, rightLegValue );
 		shadowTransform.localRotation = Quaternion.Lerp( shadowAnimationRotationA, shadowAnimationRotationB, animationCurve.Evaluate( progress ) );
 	}
 

@@ -136,9 +136,9 @@ public class Line3D : AObject
 
 
 
-	private Vector3 CalculateVertex(Vector3 location, Vector3 direction, float height, Vector3 normal)
+	private Vector3 CalculateVertex(Vector3 location, Vector3 direction, float offset, Vector3 normal)
 	{
-		return location + Quaternion.Euler(normal * 90) * direction * height;
+		return location + Quaternion.Euler(normal * 90) * direction * offset;
 	}
 
 

@@ -311,14 +311,14 @@ public class MilitaryModule : AIModule
     {
         UpgradesController.Upgrade upgrade = null;
 
-        int maxLevel = MAX_UPGRADE_LEVEL;
+        int lowestLevel = MAX_UPGRADE_LEVEL;
         for(int i = 0; i < faction.upgradesController.GetUpgradesCount(); i ++)
         {
             UpgradesController.Upgrade buff = faction.upgradesController.GetUpgradeByIndex(i);
-            if(buff.level < maxLevel)
+            if(buff.level < lowestLevel)
             {
                 upgrade = buff;
-                maxLevel = buff.level;
+                lowestLevel = buff.level;
             }
         }
 

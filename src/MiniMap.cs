@@ -18,14 +18,14 @@ public class MiniMap : MonoBehaviour
 			var mesh = new Mesh();
 
 			// One combined mesh lets the whole minimap render through a single MeshFilter.
-			var structure = new CombineInstance[tiles.Length];
-			for (var i = 0; i < structure.Length; i++)
+			var combineInstances = new CombineInstance[tiles.Length];
+			for (var i = 0; i < combineInstances.Length; i++)
 			{
-				structure[i].mesh = tiles[i].GetMiniMapMesh();
-				structure[i].transform = tiles[i].GetMiniMapWorldMatrix();
+				combineInstances[i].mesh = tiles[i].GetMiniMapMesh();
+				combineInstances[i].transform = tiles[i].GetMiniMapWorldMatrix();
 			}
 
-			mesh.CombineMeshes(structure);
+			mesh.CombineMeshes(combineInstances);
 			meshFilter.mesh = mesh;
 		}
 	}

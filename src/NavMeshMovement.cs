@@ -125,10 +125,10 @@ public class NavMeshMovement : Movement
 						}
 						else
 						{
-							var localPosition = Vector3.Lerp(startJumpPoint, endJumpPoint, jumpProgress);
+							var jumpPosition = Vector3.Lerp(startJumpPoint, endJumpPoint, jumpProgress);
 
 							// rotation
-							var localVelocity = localPosition - position;
+							var localVelocity = jumpPosition - position;
 							localVelocity.y = 0;
 							if (localVelocity != Vector3.zero)
 								rotation = Quaternion.LookRotation(
@@ -138,7 +138,7 @@ public class NavMeshMovement : Movement
 							// position
 							var offset = Mathf.Abs(jumpHeight)*
 										 jumpingAnimationCurve.Evaluate(jumpHeight > 0 ? jumpProgress : 1.0f - jumpProgress);
-							navMeshAgentTransform.position = localPosition + jumpingVector*offset;
+							navMeshAgentTransform.position = jumpPosition + jumpingVector*offset;
 						}
 					}
 					break;

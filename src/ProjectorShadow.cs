@@ -11,21 +11,21 @@ public class ProjectorShadow : AObject
 
 	void LateUpdate()
 	{
-		Vector3 cameraPosition = dynamicCamera.position - position;
+		Vector3 cameraOffset = dynamicCamera.position - position;
 
-		float deltaX = Mathf.Abs(cameraPosition.x);
-		float deltaZ = Mathf.Abs(cameraPosition.z);
+		float deltaX = Mathf.Abs(cameraOffset.x);
+		float deltaZ = Mathf.Abs(cameraOffset.z);
 
 		// Follows the camera in whole steps, truncated. With step 1 an offset of 2.7 moves 2, and
 		// an offset of exactly one step does not move.
 		if(deltaX > deltaStep){
 			int x = (int)(deltaX / deltaStep);
-			position += Vector3.right * Mathf.Sign(cameraPosition.x) * deltaStep * x;
+			position += Vector3.right * Mathf.Sign(cameraOffset.x) * deltaStep * x;
 		}
 
 		if(deltaZ > deltaStep){
 			int z = (int)(deltaZ / deltaStep);
-			position += Vector3.forward * Mathf.Sign(cameraPosition.z) * deltaStep * z;
+			position += Vector3.forward * Mathf.Sign(cameraOffset.z) * deltaStep * z;
 		}
 	}
 

@@ -29,14 +29,14 @@ public class RequiredMessage : UIContainer
             gameObject.layer = value ? 30 : 31;
 
             // The header and background appear only with at least one line to list.
-            var arg = value && activeElements > 0;
-            headerView.show = arg;
+            var showList = value && activeElements > 0;
+            headerView.show = showList;
 
-            backgroundView.show = arg;
+            backgroundView.show = showList;
 
             for( int i = 0; i < elementLabels.Length; i++ )
             {
-                elementLabels[i].show = arg && (i < activeElements);
+                elementLabels[i].show = showList && (i < activeElements);
             }
         }
     }
@@ -69,14 +69,14 @@ public class RequiredMessage : UIContainer
     //-------------------------------------------------------------------------------------------------
     private void UpdateList()
     {
-        var arg = (show && activeElements > 0);
+        var showList = (show && activeElements > 0);
 
-        headerView.show = arg;
-        backgroundView.show = arg;
+        headerView.show = showList;
+        backgroundView.show = showList;
 
         Vector3 offset = Vector3.zero;
 
-        if ( arg )
+        if ( showList )
         {
             var size = backgroundEditor.size;
             // Example: header 20, border 5, element offset 10, 3 lines gives height 60. The header
@@ -90,7 +90,7 @@ public class RequiredMessage : UIContainer
 
         for( int i = 0; i < elementLabels.Length; i++ )
         {
-            if ( arg )
+            if ( showList )
             {
                 elementLabels[i].show = (i < activeElements);
                 // Each label steps one elementOffset below the previous, starting one step below

@@ -63,8 +63,8 @@ public class SoundManager : MonoBehaviour
 			managerReference = (SoundManager)FindObjectOfType(typeof(SoundManager));
 			if(managerReference == null) {
 				// Falls back to a prefab in Resources when the scene has none.
-				GameObject o = Instantiate(Resources.Load("SoundManager", typeof(GameObject))) as GameObject;
-				managerReference = o.GetComponent<SoundManager>();
+				GameObject managerObject = Instantiate(Resources.Load("SoundManager", typeof(GameObject))) as GameObject;
+				managerReference = managerObject.GetComponent<SoundManager>();
 			}
 		}
 

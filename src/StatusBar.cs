@@ -21,10 +21,10 @@ public class StatusBar : AObject
 	public StatusBar Instantiate(Transform parent)
 	{
 		// Taken from the scene pool, not freshly instantiated; Remove returns it.
-		GameObject o = SceneResources.Pop(gameObject, parent.position, parent.rotation);
-		o.gameObject.SetActive(true);
-		o.transform.parent = parent;
-		return o.GetComponent<StatusBar>();
+		GameObject instance = SceneResources.Pop(gameObject, parent.position, parent.rotation);
+		instance.gameObject.SetActive(true);
+		instance.transform.parent = parent;
+		return instance.GetComponent<StatusBar>();
 	}
 
 	void OnEnable()

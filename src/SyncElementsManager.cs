@@ -233,9 +233,9 @@ public class SyncElementsManager : MonoBehaviour
 			byte networkId = networkReader.ReadByte();
 			Vector3 position = networkReader.ReadVector3();
 			Quaternion rotation = networkReader.ReadQuaternion();
-			int level = networkReader.ReadInt32();
-			int index = networkReader.ReadInt32();
-			UnitAvatar unit = opponentFaction.constructor.ConstructUnitAvatar(position, rotation, level, index);
+			int platformIndex = networkReader.ReadInt32();
+			int weaponIndex = networkReader.ReadInt32();
+			UnitAvatar unit = opponentFaction.constructor.ConstructUnitAvatar(position, rotation, platformIndex, weaponIndex);
 			unit.id = networkId;
 			opponentNetworkIds.Add(networkId, unit);
 			return;
@@ -409,12 +409,12 @@ public class SyncElementsManager : MonoBehaviour
 			byte id = networkReader.ReadByte();
 			Vector3 position = ReadCompressedVector(networkReader);
 			Vector3 velocity = ReadCompressedVector(networkReader);
-			byte target = networkReader.ReadByte();
+			byte targetId = networkReader.ReadByte();
 			if(opponentNetworkIds.ContainsKey(id) && opponentNetworkIds[id] is UnitAvatar)
 			{
 				UnitAvatar unit = (UnitAvatar)opponentNetworkIds[id];
 				unit.SyncPosition(position, velocity, timeDelay);
-				unit.SetTarget(GetAvatarTargetById(target));
+				unit.SetTarget(GetAvatarTargetById(targetId));
 			}
 		}
 
@@ -422,11 +422,11 @@ public class SyncElementsManager : MonoBehaviour
 		for (int i = 0; i < turretsNumber; i++) 
 		{
 			byte id = networkReader.ReadByte();
-			byte target = networkReader.ReadByte();
+			byte targetId = networkReader.ReadByte();
 			if(opponentNetworkIds.ContainsKey(id) && opponentNetworkIds[id] is TurretAvatar)
 			{
 				TurretAvatar turret = (TurretAvatar)opponentNetworkIds[id];
-				turret.SetTarget(GetAvatarTargetById(target));
+				turret.SetTarget(GetAvatarTargetById(targetId));
 			}
 		}
 	}

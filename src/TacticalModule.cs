@@ -815,8 +815,8 @@ public class TacticalModule : AIModule
                 float defenceChance = data.GetBattleChance(defenceSquads, targets);
                 // The same caution-scaled threshold is used for deciding to recruit and, further
                 // below, for deciding whether defenders attack.
-                float minChanceData = Mathf.Lerp(MIN_EFFECTIVITY, MAX_EFFECTIVITY, controller.caution);
-                if (defenceChance < minChanceData)
+                float minChance = Mathf.Lerp(MIN_EFFECTIVITY, MAX_EFFECTIVITY, controller.caution);
+                if (defenceChance < minChance)
                 {
                     sortedSquadsList.Clear();
 
@@ -833,7 +833,7 @@ public class TacticalModule : AIModule
                     sortedSquadsList.Sort(squadDistanceComparer);
                     // Squads are recruited one at a time, best chance first, until the defence
                     // chance reaches the threshold or no free squads remain.
-                    while (defenceChance < minChanceData && sortedSquadsList.Count > 0)
+                    while (defenceChance < minChance && sortedSquadsList.Count > 0)
                     {
                         AISquad squad = GetOptimalSquad(sortedSquadsList, targets);
                         if (squad != null)

@@ -68,8 +68,8 @@ public class Target : InteractiveElement {
 	/// explodes.
 	/// </summary>
 	public virtual void Hit(Damage damage) {
-		float armor = 1f - ARMOR_UPGRADE_RATE * faction.upgradesController.armorsUpgrade.level;
-		SetLostHitPoints(lostHitPoints + damage.value * armor);
+		float damageRate = 1f - ARMOR_UPGRADE_RATE * faction.upgradesController.armorsUpgrade.level;
+		SetLostHitPoints(lostHitPoints + damage.value * damageRate);
 
 		if (onHit != null) onHit(this, damage);
 

@@ -268,12 +268,12 @@ public class TechnologyModule : AIModule
 
     public bool[] GetActiveWeaponsMask()
     {
-        UnitWeapon[] units = faction.constructor.weapons;
-        bool[] availableUnits = new bool[units.Length];
-        for (int i = 0; i < availableUnits.Length; i++)
-            availableUnits[i] = faction.CheckAvailability(units[i].requiredStructrures);
+        UnitWeapon[] weapons = faction.constructor.weapons;
+        bool[] availableWeapons = new bool[weapons.Length];
+        for (int i = 0; i < availableWeapons.Length; i++)
+            availableWeapons[i] = faction.CheckAvailability(weapons[i].requiredStructrures);
 
-        return availableUnits;
+        return availableWeapons;
     }
 
     public bool[] GetActivePlatformsMask()

@@ -94,9 +94,9 @@ public class Tutorial : Scenario
 			f.constructor.SetUnavailableStructures(unavailableStructures);
 			f.Init(point);
 
-			foreach (Faction f2 in factions) {
-				if (f2 != f) {
-					f.AddEnemy(f2);
+			foreach (Faction otherFaction in factions) {
+				if (otherFaction != f) {
+					f.AddEnemy(otherFaction);
 				}
 			}
 

@@ -120,13 +120,13 @@ public class UICircleBar : AObject
             // 11.25°.
             float angle = (360f / segments) * i;
 
-            var q = Quaternion.Euler( Vector3.up * angle );
+            var segmentRotation = Quaternion.Euler( Vector3.up * angle );
 
             int ind = i * 2;
 
-            vertices[ind] = q * (Vector3.forward * radius);
+            vertices[ind] = segmentRotation * (Vector3.forward * radius);
             // With radius 1 and width 0.2, the inner edge sits at 0.8.
-            vertices[ind+1] = q * (Vector3.forward * (radius - width));
+            vertices[ind+1] = segmentRotation * (Vector3.forward * (radius - width));
 
             colors[ind] = color;
             colors[ind+1] = color;
@@ -142,8 +142,8 @@ public class UICircleBar : AObject
         }
 
         // Two triangles per segment, so segments * 6 indices.
-        int indecesCount = segments * 2;
-        var triangles = new int[indecesCount * 3];
+        int triangleCount = segments * 2;
+        var triangles = new int[triangleCount * 3];
         for ( int i = 0; i < segments; i++ )
         {
             int ind = i * 2;
